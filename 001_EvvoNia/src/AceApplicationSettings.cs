@@ -87,6 +87,40 @@ namespace EvvoNia {
             }
         }
 
+        /// <summary>
+        /// The data folder under a local storage location, as both editors use it.
+        /// </summary>
+        public static string DeterminePath(string pathbase)
+        {
+            string result = pathbase;
+            bool done = false;
+            if (result.EndsWith(@"\ACE", StringComparison.CurrentCultureIgnoreCase))
+            {
+                if (!Directory.Exists(result))
+                {
+                    Directory.CreateDirectory(result);
+                }
+                done = true;
+            }
+            if (!done)
+            {
+                result = Path.Combine(pathbase, "Selnerel", "ACE");
+                if (Directory.Exists(result))
+                {
+                    done = true;
+                }
+            }
+            if(!done)
+            {
+                result = Path.Combine(pathbase, "ACE");
+                if (!Directory.Exists(result))
+                {
+                    Directory.CreateDirectory(result);
+                }
+            }
+            return result;
+        }
+
         public void Save() {
             string path = null;
 

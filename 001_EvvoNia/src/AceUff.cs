@@ -232,7 +232,7 @@ namespace EvvoNia
 
                 // The checksum covers the whole file while bytes 83 to 88 are still zero. A reader
                 // must zero the tag and checksum again before recomputing it.
-                ushort crc = CRC_16_0x1021.CRC(outputStream.ToArray(), false);
+                ushort crc = new Crc16Ccitt(InitialCrcValue.Zeros).ComputeChecksum(outputStream.ToArray());
 
                 // Overwrites the first six padding bytes with a 4-byte target tag at offset 83 and
                 // the checksum at offset 87.

@@ -63,7 +63,7 @@ namespace ConfigEditor {
             tvw.ShowLines = false;
             tvw.ItemHeight = iconSize + 10;
 
-            this.localConfigurationPath = Path.Combine(this.aceDataFolder, RepositoryFileType.CONFIGURATION.ToString());
+            this.localConfigurationPath = Path.Combine(this.aceDataFolder, RepositoryFileType.CFG.ToString());
 
             if (!Directory.Exists(this.localConfigurationPath)) {
                 Directory.CreateDirectory(this.localConfigurationPath);
@@ -197,7 +197,7 @@ namespace ConfigEditor {
                     this.configuration.Properties.BaseTemplateName = requiredTemplateName;
                 }
 
-                this.localTemplatePath = Path.Combine(this.aceDataFolder, RepositoryFileType.TEMPLATE.ToString());
+                this.localTemplatePath = Path.Combine(this.aceDataFolder, RepositoryFileType.TMP.ToString());
                 if (!Directory.Exists(this.localTemplatePath)) {
                     Directory.CreateDirectory(this.localTemplatePath);
                 }
@@ -266,7 +266,7 @@ namespace ConfigEditor {
             this.repository = repository;
             this.repositoryUserAccount = repositoryUser;
 
-            this.localTemplatePath = Path.Combine(this.aceDataFolder, RepositoryFileType.TEMPLATE.ToString());
+            this.localTemplatePath = Path.Combine(this.aceDataFolder, RepositoryFileType.TMP.ToString());
             if (!Directory.Exists(this.localTemplatePath)) {
                 Directory.CreateDirectory(this.localTemplatePath);
             }
@@ -278,7 +278,7 @@ namespace ConfigEditor {
             }
 
             if (StreamFileFromRepository(localTemplatePath, repositoryAddress, templateFileInfo.FileName,
-                                         templateFileInfo.Version, RepositoryFileType.TEMPLATE)) {
+                                         templateFileInfo.Version, RepositoryFileType.TMP)) {
                 this.template = new AceTemplate();
                 this.template.ParseFromXml(this.localTemplatePath);
 
@@ -299,7 +299,7 @@ namespace ConfigEditor {
             this.fileInfo = fileInfo;
             this.AddChangeLog("");
 
-            this.localConfigurationPath = Path.Combine(this.aceDataFolder, RepositoryFileType.CONFIGURATION.ToString());
+            this.localConfigurationPath = Path.Combine(this.aceDataFolder, RepositoryFileType.CFG.ToString());
             if (!Directory.Exists(this.localConfigurationPath)) {
                 Directory.CreateDirectory(this.localConfigurationPath);
             }
@@ -311,7 +311,7 @@ namespace ConfigEditor {
             }
 
             if (StreamFileFromRepository(localConfigurationPath, repositoryAddress, fileInfo.FileName,
-                                         fileInfo.Version, RepositoryFileType.CONFIGURATION)) {
+                                         fileInfo.Version, RepositoryFileType.CFG)) {
                 this.configuration = new AceConfiguration();
                 this.configuration.ParseFromXml(this.localConfigurationPath);
                 string requiredTemplateName = this.configuration.Properties.BaseTemplateName;
@@ -323,7 +323,7 @@ namespace ConfigEditor {
                         this.configuration.Properties.BaseTemplateName = requiredTemplateName;
                     }
 
-                    this.localTemplatePath = Path.Combine(this.aceDataFolder, RepositoryFileType.TEMPLATE.ToString());
+                    this.localTemplatePath = Path.Combine(this.aceDataFolder, RepositoryFileType.TMP.ToString());
                     if (!Directory.Exists(this.localTemplatePath)) {
                         Directory.CreateDirectory(this.localTemplatePath);
                     }
@@ -331,7 +331,7 @@ namespace ConfigEditor {
                     this.localTemplatePath = Path.Combine(this.localTemplatePath, requiredTemplateName + ".xml");
 
                     if (StreamFileFromRepository(localTemplatePath, repositoryAddress, requiredTemplateName,
-                                                 -1, RepositoryFileType.TEMPLATE)) {
+                                                 -1, RepositoryFileType.TMP)) {
                         this.template = new AceTemplate();
                         this.template.ParseFromXml(this.localTemplatePath);
 
@@ -419,7 +419,7 @@ namespace ConfigEditor {
                 if (this.fileInfo != null) {
                     // Attaching a repository refreshes the file's checkout state from the server.
                     // If the server has no record of the name, the old fileInfo is kept.
-                    RepositoryFileInfo fileInfo = repository.GetRepositoryCurrentFileVersion(this.fileInfo.FileName, RepositoryFileType.CONFIGURATION);
+                    RepositoryFileInfo fileInfo = repository.GetRepositoryCurrentFileVersion(this.fileInfo.FileName, RepositoryFileType.CFG);
                     if (fileInfo != null) {
                         this.fileInfo = new RepositoryFileInfo(fileInfo);
                     }
@@ -464,12 +464,12 @@ namespace ConfigEditor {
 
                 bool isReadonly = true;
                 // Editing is allowed when the file is checked out to the current repository user,
-                // or when it is LOCKED. Every other state, including checkout by someone else, is
+                // or when the repository does not hold it (NOT_EXIST). Every other state, including checkout by someone else, is
                 // read-only.
-                if ((this.fileInfo.RepositoryState == RepositoryFileState.CHECKED_OUT) && this.fileInfo.UserName.Equals(repositoryUserAccount)) {
+                if ((this.fileInfo.RepositoryState == RepositoryFileState.LOCKED) && this.fileInfo.UserName.Equals(repositoryUserAccount)) {
                     isReadonly = false;
                 }
-                else if (this.fileInfo.RepositoryState == RepositoryFileState.LOCKED) {
+                else if (this.fileInfo.RepositoryState == RepositoryFileState.NOT_EXIST) {
                     isReadonly = false;
                 }
 
@@ -485,16 +485,16 @@ namespace ConfigEditor {
                     this.OnSaveButtonEnableHandler(!isReadonly);
                 }
 
-                // Menu states by repository state: LOCKED disables all checkout commands. Not
+                // Menu states by repository state: NOT_EXIST disables all checkout commands. Not
                 // checked out offers Check Out. Checked out to this user offers Check In and Undo.
                 // Checked out to someone else offers only Override.
-                if (this.fileInfo.RepositoryState == RepositoryFileState.LOCKED) {
+                if (this.fileInfo.RepositoryState == RepositoryFileState.NOT_EXIST) {
                     this.checkInMenuItem.Enabled = false;
                     this.checkOutMenuItem.Enabled = false;
                     this.undoCheckoutMenuItem.Enabled = false;
                     this.overrideCheckoutMenuItem.Enabled = false;
                 }
-                else if (this.fileInfo.RepositoryState == RepositoryFileState.NOT_CHECKED_OUT) {
+                else if (this.fileInfo.RepositoryState == RepositoryFileState.RELEASED) {
                     this.checkInMenuItem.Enabled = false;
                     this.checkOutMenuItem.Enabled = true;
                     this.undoCheckoutMenuItem.Enabled = false;
@@ -1300,10 +1300,10 @@ namespace ConfigEditor {
             }
             else {
                 switch (fieldTemplate.DataType) {
-                    case AceFieldTypes.IP_ADDRESS:
+                    case AceFieldTypes.IPADDRESS:
                         control = new FieldIpAddress(fieldTemplate, fieldCfg);
                         break;
-                    case AceFieldTypes.TEXT:
+                    case AceFieldTypes.STRING:
                         control = new FieldText(fieldTemplate, fieldCfg);
                         break;
                     default:
@@ -1508,7 +1508,7 @@ namespace ConfigEditor {
                     // The repository copy is written only while the server allows this user to
                     // store the file. Otherwise the local file has already been saved, but the
                     // method returns false.
-                    if (this.repository.CanStoreRepositoryFile(this.fileInfo.FileName, repositoryUserAccount, RepositoryFileType.CONFIGURATION)) {
+                    if (this.repository.CanStoreRepositoryFile(this.fileInfo.FileName, repositoryUserAccount, RepositoryFileType.CFG)) {
                         // send file to repo
                         using (FileStream fileStream = new FileStream(this.localConfigurationPath, FileMode.Open, FileAccess.Read)) {
                             // The file is sent in 1024-byte chunks. isFirst marks the first chunk
@@ -1518,7 +1518,7 @@ namespace ConfigEditor {
                             int read;
                             bool isFirst = true;
                             while ((read = fileStream.Read(buffer, 0, 1024)) != 0) {
-                                if (!this.repository.StoreRepositoryFile(this.fileInfo.FileName, isFirst, buffer, read, RepositoryFileType.CONFIGURATION)) {
+                                if (!this.repository.StoreRepositoryFile(this.fileInfo.FileName, isFirst, buffer, read, RepositoryFileType.CFG)) {
                                     break;
                                 }
                                 isFirst = false;
@@ -1592,7 +1592,7 @@ namespace ConfigEditor {
                         // the dialog.
                         this.fileInfo = new RepositoryFileInfo() {
                             FileName = newName,
-                            FileType = RepositoryFileType.CONFIGURATION
+                            FileType = RepositoryFileType.CFG
                         };
 
                         success = true;
@@ -1606,7 +1606,7 @@ namespace ConfigEditor {
                     if (dlg.ShowDialog() == DialogResult.OK) {
                         // In the repository a Save As name must not exist yet. The check is for
                         // any current version under that name.
-                        RepositoryFileInfo checkForExisting = this.repository.GetRepositoryCurrentFileVersion(dlg.Value, RepositoryFileType.CONFIGURATION);
+                        RepositoryFileInfo checkForExisting = this.repository.GetRepositoryCurrentFileVersion(dlg.Value, RepositoryFileType.CFG);
                         if (checkForExisting != null) {
                             MessageBox.Show("A file by this name already exists in the repository. Choose a different name.", "Save As Error");
                         }
@@ -1618,7 +1618,7 @@ namespace ConfigEditor {
                             }
                             this.fileInfo.FileName = newName;
 
-                            this.localConfigurationPath = Path.Combine(this.aceDataFolder, RepositoryFileType.CONFIGURATION.ToString());
+                            this.localConfigurationPath = Path.Combine(this.aceDataFolder, RepositoryFileType.CFG.ToString());
 
                             if (!Directory.Exists(this.localConfigurationPath)) {
                                 Directory.CreateDirectory(this.localConfigurationPath);
@@ -1784,7 +1784,7 @@ namespace ConfigEditor {
             if (this.repository != null) {
                 // fileInfo is replaced by a copy of the server's current record, then the title
                 // and menus are refreshed to match.
-                RepositoryFileInfo fileInfo = this.repository.GetRepositoryCurrentFileVersion(this.fileInfo.FileName, RepositoryFileType.CONFIGURATION);
+                RepositoryFileInfo fileInfo = this.repository.GetRepositoryCurrentFileVersion(this.fileInfo.FileName, RepositoryFileType.CFG);
                 if (fileInfo != null) {
                     this.fileInfo = new RepositoryFileInfo(fileInfo);
                     RefreshWindow();
@@ -1804,7 +1804,7 @@ namespace ConfigEditor {
                     }
                 }
 
-                if (!this.repository.CheckOutFile(this.fileInfo.FileName, this.repositoryUserAccount, comment, RepositoryFileType.CONFIGURATION)) {
+                if (!this.repository.CheckOutFile(this.fileInfo.FileName, this.repositoryUserAccount, comment, RepositoryFileType.CFG)) {
                     MessageBox.Show("Check out failed", "ACE");
                 }
 
@@ -1848,7 +1848,7 @@ namespace ConfigEditor {
                     }
                 }
 
-                if (!this.repository.CheckInFile(this.fileInfo.FileName, this.repositoryUserAccount, comment, RepositoryFileType.CONFIGURATION)) {
+                if (!this.repository.CheckInFile(this.fileInfo.FileName, this.repositoryUserAccount, comment, RepositoryFileType.CFG)) {
                     MessageBox.Show("Check In failed. Do you have the file checked-out to you?", "ACE");
                 }
 
@@ -1867,7 +1867,7 @@ namespace ConfigEditor {
                         }
                     }
 
-                    if (!this.repository.CheckOutFile(this.fileInfo.FileName, this.repositoryUserAccount, comment, RepositoryFileType.CONFIGURATION)) {
+                    if (!this.repository.CheckOutOverrideFile(this.fileInfo.FileName, this.repositoryUserAccount, comment, RepositoryFileType.CFG)) {
                         MessageBox.Show("Check out failed", "ACE");
                     }
 
@@ -1883,7 +1883,7 @@ namespace ConfigEditor {
                 // longer match the repository.
                 if (MessageBox.Show(string.Format("Are you sure you want to revert back to version {0} of this file?", this.fileInfo.Version - 1)
                     , "ACE", MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes) {
-                    if (!this.repository.RevertFile(this.fileInfo.FileName, this.repositoryUserAccount, RepositoryFileType.CONFIGURATION)) {
+                    if (!this.repository.RevertFile(this.fileInfo.FileName, this.repositoryUserAccount, RepositoryFileType.CFG)) {
                         MessageBox.Show("The Undo-checkout operation failed.", "ACE");
                     }
                     else {
@@ -1898,7 +1898,7 @@ namespace ConfigEditor {
             if (this.repository != null) {
                 using (SelectVersionDialog dlg = new SelectVersionDialog(this.repository,
                                                                    this.fileInfo.FileName,
-                                                                   RepositoryFileType.CONFIGURATION,
+                                                                   RepositoryFileType.CFG,
                                                                    true)) {
                     dlg.ShowDialog();
                 }

@@ -11,7 +11,6 @@ using EvvoNia;
 using System.Security.Cryptography;
 
 using Renci.SshNet;
-using Tamir.SharpSsh.jsch;
 using System.IO.Ports;
 
 namespace ConfigEditor

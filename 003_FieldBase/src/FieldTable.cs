@@ -133,20 +133,12 @@ namespace FieldBase
                 }
                 catch {}
 
-                if (type == AceFieldTypes.String)
+                if (type == AceFieldTypes.STRING)
                 {
                     sb.AppendLine(String.Format("  [MinChars: {0}, MaxChars: {1}]  ({2})",
                         fieldTemplate.TableDefinition[i].MinChars, fieldTemplate.TableDefinition[i].MaxChars, texttype));
                 }
-                else if ((type == (AceFieldTypes.Byte)) ||
-                            (type == (AceFieldTypes.ByteHex)) ||
-                            (type == (AceFieldTypes.Int16)) ||
-                            (type == (AceFieldTypes.Int16Hex)) ||
-                            (type == (AceFieldTypes.Int32)) ||
-                            (type == (AceFieldTypes.Int32Hex)) ||
-                            (type == (AceFieldTypes.Int64)) ||
-                            (type == (AceFieldTypes.Int64Hex)) ||
-                            (type == (AceFieldTypes.UInt32)))
+                else if (fieldTemplate.TableDefinition[i].IsIntegerType())
                 {
                     sb.AppendLine(String.Format("  [MinVal: {0}, MaxVal: {1}]  ({2})",
                         fieldTemplate.TableDefinition[i].MinValue, fieldTemplate.TableDefinition[i].MaxValue, texttype));

@@ -81,53 +81,22 @@ namespace TemplateEditor
         private bool InitializeLocalStorage(string pathBase)
         {
             bool success = true;
-            string basePath = DeterminePath(pathBase);
+            string basePath = AceApplicationSettings.DeterminePath(pathBase);
             // AceDataFolder is assigned before the subfolders are created, so after a failure it
             // still points at the failed path until the caller retries with another base.
             AceDataFolder = basePath;
             try
             {
-                // The subfolders are named after the enum members, "Configuration" and "Template".
-                // Open, Save As and import all build their local paths from the Template one.
-                Directory.CreateDirectory(Path.Combine(basePath, RepositoryFileType.Configuration.ToString()));
-                Directory.CreateDirectory(Path.Combine(basePath, RepositoryFileType.Template.ToString()));
+                // The subfolders are named after the enum members, "CFG" and "TMP".
+                // Open, Save As and import all build their local paths from the TMP one.
+                Directory.CreateDirectory(Path.Combine(basePath, RepositoryFileType.CFG.ToString()));
+                Directory.CreateDirectory(Path.Combine(basePath, RepositoryFileType.TMP.ToString()));
             }
             catch (Exception)
             {
                 success = false;
             }
             return success;
-        }
-
-        private string DeterminePath(string pathbase)
-        {
-            string result = pathbase;
-            bool done = false;
-            if (result.EndsWith(@"\ACE", StringComparison.CurrentCultureIgnoreCase))
-            {
-                if (!Directory.Exists(result))
-                {
-                    Directory.CreateDirectory(result);
-                }
-                done = true;
-            }
-            if (!done)
-            {
-                result = Path.Combine(pathbase, "Selnerel", "ACE");
-                if (Directory.Exists(result))
-                {
-                    done = true;
-                }
-            }
-            if(!done)
-            {
-                result = Path.Combine(pathbase, "ACE");
-                if (!Directory.Exists(result))
-                {
-                    Directory.CreateDirectory(result);
-                }
-            }
-            return result;
         }
 
         private void MainForm_FormClosing(object sender, FormClosingEventArgs e)
@@ -404,7 +373,7 @@ namespace TemplateEditor
                     // The local XML has already been written above, so a refused store still
                     // leaves the local file updated. In that case the method returns false before
                     // IsFileModified is cleared, and the title keeps its '*'.
-                    if (repository.CanStoreRepositoryFile(fileInfo.FileName, repositoryUserAccount, RepositoryFileType.Template))
+                    if (repository.CanStoreRepositoryFile(fileInfo.FileName, repositoryUserAccount, RepositoryFileType.TMP))
                     {
                         using (FileStream sourceStream = new FileStream(localFilePath, FileMode.Open, FileAccess.Read))
                         {
@@ -418,7 +387,7 @@ namespace TemplateEditor
                                 // chunk is usually shorter than the buffer. For example, a
                                 // 2500-byte file goes up as 1024, 1024 and 452 bytes. A false
                                 // return from the server stops the loop.
-                                if (!repository.StoreRepositoryFile(fileInfo.FileName, first, fileBuffer, bytes, RepositoryFileType.Template))
+                                if (!repository.StoreRepositoryFile(fileInfo.FileName, first, fileBuffer, bytes, RepositoryFileType.TMP))
                                 {
                                     break;
                                 }
@@ -473,7 +442,7 @@ namespace TemplateEditor
                         fileInfo = new RepositoryFileInfo()
                         {
                             FileName = name,
-                            FileType = RepositoryFileType.Template
+                            FileType = RepositoryFileType.TMP
                         };
                         bResult = true;
                     }
@@ -489,7 +458,7 @@ namespace TemplateEditor
                     {
                         // Any existing current version under the new name blocks Save As, and the
                         // method returns false without changing fileInfo.
-                        if(repository.GetRepositoryCurrentFileVersion(dlg.Value, RepositoryFileType.Template) != null)
+                        if(repository.GetRepositoryCurrentFileVersion(dlg.Value, RepositoryFileType.TMP) != null)
                         {
                             MessageBox.Show("A file by this name already exists in the repository. Choose a different name.", "Save As Error");
                         }
@@ -503,7 +472,7 @@ namespace TemplateEditor
                             }
                             this.fileInfo.FileName = name;
 
-                            string configFolder = Path.Combine(AceDataFolder, RepositoryFileType.Template.ToString());
+                            string configFolder = Path.Combine(AceDataFolder, RepositoryFileType.TMP.ToString());
 
                             if (!Directory.Exists(configFolder))
                             {
@@ -583,7 +552,7 @@ namespace TemplateEditor
 
             if (repository == null)
             {
-                string configFolder = Path.Combine(AceDataFolder, RepositoryFileType.Template.ToString());
+                string configFolder = Path.Combine(AceDataFolder, RepositoryFileType.TMP.ToString());
 
                 if (!Directory.Exists(configFolder))
                 {
@@ -631,7 +600,7 @@ namespace TemplateEditor
             }
             else
             {
-                using (SelectConfigurationDialog dlg = new SelectConfigurationDialog(repository, repositoryUserAccount, RepositoryFileType.Template, "Select an ACE Template File"))
+                using (SelectConfigurationDialog dlg = new SelectConfigurationDialog(repository, repositoryUserAccount, RepositoryFileType.TMP, "Select an ACE Template File"))
                 {
                     if (dlg.ShowDialog() == DialogResult.OK)
                     {
@@ -644,7 +613,7 @@ namespace TemplateEditor
                         {
                             if (!string.IsNullOrEmpty(filename))
                             {
-                                string configFolder = Path.Combine(AceDataFolder, RepositoryFileType.Template.ToString());
+                                string configFolder = Path.Combine(AceDataFolder, RepositoryFileType.TMP.ToString());
 
                                 if (!Directory.Exists(configFolder))
                                 {
@@ -661,7 +630,7 @@ namespace TemplateEditor
                                 // The repository copy is downloaded into
                                 // <AceDataFolder>\Template\<name>.xml and parsed from there. Later
                                 // saves write back to that same local path.
-                                if (StreamFileFromRepository(configFolder, settings.RepositoryAddress, fileInfo.FileName, fileInfo.Version, RepositoryFileType.Template))
+                                if (StreamFileFromRepository(configFolder, settings.RepositoryAddress, fileInfo.FileName, fileInfo.Version, RepositoryFileType.TMP))
                                 {
                                     template = new AceTemplate();
                                     template.ParseFromXml(configFolder);
@@ -847,7 +816,7 @@ namespace TemplateEditor
                     // After connecting, the repository's record replaces the local file info, so
                     // check-out state, owner and version drive the menus. A name unknown to the
                     // repository keeps the local info.
-                    RepositoryFileInfo ri = repository.GetRepositoryCurrentFileVersion(fileInfo.FileName, RepositoryFileType.Template);
+                    RepositoryFileInfo ri = repository.GetRepositoryCurrentFileVersion(fileInfo.FileName, RepositoryFileType.TMP);
                     if (ri != null)
                     {
                         fileInfo = new RepositoryFileInfo(ri);
@@ -900,11 +869,11 @@ namespace TemplateEditor
                     // The file is editable only when it is checked out to this account or not
                     // assigned in the repository. Every other state shows READ-ONLY and disables
                     // saving. The account comparison is ordinal and case-sensitive.
-                    if (fileInfo.RepositoryState == RepositoryFileState.CheckedOut && fileInfo.UserName.Equals(repositoryUserAccount))
+                    if (fileInfo.RepositoryState == RepositoryFileState.LOCKED && fileInfo.UserName.Equals(repositoryUserAccount))
                     {
                         readOnly = false;
                     }
-                    else if (fileInfo.RepositoryState == RepositoryFileState.Unassigned)
+                    else if (fileInfo.RepositoryState == RepositoryFileState.NOT_EXIST)
                     {
                         readOnly = false;
                     }
@@ -922,14 +891,14 @@ namespace TemplateEditor
                     // The menu matrix is: unassigned offers nothing; superseded offers only
                     // check-out; checked out to this user offers check-in and undo; checked out to
                     // someone else offers only override.
-                    if (fileInfo.RepositoryState == RepositoryFileState.Unassigned)
+                    if (fileInfo.RepositoryState == RepositoryFileState.NOT_EXIST)
                     {
                         this.checkInMenuItem.Enabled = false;
                         this.checkOutMenuItem.Enabled = false;
                         this.undoCheckoutMenuItem.Enabled = false;
                         this.overrideCheckoutMenuItem.Enabled = false;
                     }
-                    else if (fileInfo.RepositoryState == RepositoryFileState.Superceded)
+                    else if (fileInfo.RepositoryState == RepositoryFileState.RELEASED)
                     {
                         this.checkInMenuItem.Enabled = false;
                         this.checkOutMenuItem.Enabled = true;
@@ -964,7 +933,7 @@ namespace TemplateEditor
             {
                 // This does nothing offline, or when the repository has no record of the name.
                 // Online, fileInfo must already be set.
-                RepositoryFileInfo info = repository.GetRepositoryCurrentFileVersion(this.fileInfo.FileName, RepositoryFileType.Template);
+                RepositoryFileInfo info = repository.GetRepositoryCurrentFileVersion(this.fileInfo.FileName, RepositoryFileType.TMP);
                 if (info != null)
                 {
                     this.fileInfo = new RepositoryFileInfo(info);
@@ -985,7 +954,7 @@ namespace TemplateEditor
         {
             if (repository != null)
             {
-                using (SelectVersionDialog dlg = new SelectVersionDialog(repository, fileInfo.FileName, RepositoryFileType.Template, true))
+                using (SelectVersionDialog dlg = new SelectVersionDialog(repository, fileInfo.FileName, RepositoryFileType.TMP, true))
                 {
                     dlg.ShowDialog();
                 }
@@ -1012,7 +981,7 @@ namespace TemplateEditor
                     }
                 }
 
-                if (!repository.CheckOutFile(fileInfo.FileName, repositoryUserAccount, comment, RepositoryFileType.Template))
+                if (!repository.CheckOutFile(fileInfo.FileName, repositoryUserAccount, comment, RepositoryFileType.TMP))
                 {
                     MessageBox.Show("Check out failed", "ACE");
                 }
@@ -1034,7 +1003,7 @@ namespace TemplateEditor
                         comment = dlg.Value;
                     }
                 }
-                if (!repository.CheckInFile(fileInfo.FileName, repositoryUserAccount, comment, RepositoryFileType.Template))
+                if (!repository.CheckInFile(fileInfo.FileName, repositoryUserAccount, comment, RepositoryFileType.TMP))
                 {
                     MessageBox.Show("Check In failed. Do you have the file checked-out to you?", "ACE");
                 }
@@ -1052,7 +1021,7 @@ namespace TemplateEditor
                 if (MessageBox.Show(string.Format("Are you sure you want to revert back to version {0} of this file?", fileInfo.Version - 1),
                                     "ACE", MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
                 {
-                    if (!repository.RevertFile(fileInfo.FileName, repositoryUserAccount, RepositoryFileType.Template))
+                    if (!repository.RevertFile(fileInfo.FileName, repositoryUserAccount, RepositoryFileType.TMP))
                     {
                         MessageBox.Show("The Undo-checkout operation failed.", "ACE");
                     }
@@ -1086,7 +1055,7 @@ namespace TemplateEditor
                             comment = dlg.Value;
                         }
                     }
-                    if (!repository.CheckOutOverrideFile(fileInfo.FileName, repositoryUserAccount, comment, RepositoryFileType.Template))
+                    if (!repository.CheckOutOverrideFile(fileInfo.FileName, repositoryUserAccount, comment, RepositoryFileType.TMP))
                     {
                         MessageBox.Show("Check out failed", "ACE");
                     }
@@ -1134,7 +1103,7 @@ namespace TemplateEditor
                         // the import its repository state.
                         RefreshRepositoryState();
 
-                        string configFolder = Path.Combine(AceDataFolder, RepositoryFileType.Template.ToString());
+                        string configFolder = Path.Combine(AceDataFolder, RepositoryFileType.TMP.ToString());
 
                         if (!Directory.Exists(configFolder))
                         {
