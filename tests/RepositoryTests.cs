@@ -6,6 +6,7 @@ using System.Linq;
 using System.Reflection;
 using System.ServiceModel;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using EvvoNia;
@@ -116,7 +117,7 @@ namespace ACE.Tests
             HashSet<Form> seen = new HashSet<Form>();
             Stopwatch watch = Stopwatch.StartNew();
             string failure = null;
-            using (Timer timer = new Timer())
+            using (System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer())
             {
                 timer.Interval = 50;
                 timer.Tick += delegate
@@ -149,8 +150,43 @@ namespace ACE.Tests
                 timer.Start();
                 action();
             }
-            Assert.Null(failure);
+            Assert.True(failure == null, failure);
             Assert.Empty(queue);
+        }
+
+        /// <summary>
+        /// Runs a test's steps on a thread of their own with no SynchronizationContext (2 minutes
+        /// at most): Mono's HTTP client posts continuations to the current context, and a UI
+        /// thread waiting in a WCF call under the WinForms (or xunit's) context now and then
+        /// waits until the call times out.
+        /// </summary>
+        public static void OnUiThread(Action body)
+        {
+            WindowsFormsSynchronizationContext.AutoInstall = false;
+            Exception error = null;
+            Thread thread = new Thread(() =>
+            {
+                try
+                {
+                    body();
+                }
+                catch (Exception e)
+                {
+                    error = e;
+                }
+            });
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+            if (!thread.Join(TimeSpan.FromMinutes(2)))
+            {
+                thread.Abort();
+                throw new TimeoutException("The test's UI thread did not finish");
+            }
+            WindowsFormsSynchronizationContext.AutoInstall = true;
+            if (error != null)
+            {
+                System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(error).Throw();
+            }
         }
 
         /// <summary>Answers a message box.</summary>
@@ -172,7 +208,14 @@ namespace ACE.Tests
             {
                 TextInputDialog dialog = Assert.IsType<TextInputDialog>(form);
                 dialog.Value = value;
-                dialog.DialogResult = DialogResult.OK;
+                if (dialog.AcceptButton != null)
+                {
+                    dialog.AcceptButton.PerformClick();
+                }
+                else
+                {
+                    dialog.DialogResult = DialogResult.OK;
+                }
             };
         }
 
@@ -183,6 +226,26 @@ namespace ACE.Tests
             {
                 ListView list = Field<ListView>(Assert.IsType<SelectConfigurationDialog>(form), "listViewFiles");
                 list.Items.Cast<ListViewItem>().Single(i => i.Text == name).Selected = true;
+                Field<Button>(form, "buttonOK").PerformClick();
+            };
+        }
+
+        /// <summary>Types a path into a file dialog and presses Open.</summary>
+        public static Action<Form> PickFile(string path)
+        {
+            return form =>
+            {
+                form.Controls.OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = path;
+                form.Controls.OfType<Button>().First(b => b.Text == "Open").PerformClick();
+            };
+        }
+
+        /// <summary>Chooses an account in the UserAccountDialog and presses OK.</summary>
+        public static Action<Form> Account(string user)
+        {
+            return form =>
+            {
+                Field<ListBox>(Assert.IsType<UserAccountDialog>(form), "listBoxUsers").SelectedItem = user;
                 Field<Button>(form, "buttonOK").PerformClick();
             };
         }

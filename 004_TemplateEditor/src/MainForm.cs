@@ -844,7 +844,7 @@ namespace TemplateEditor
                 sb.Append('*');
             }
 
-            if (repository == null)
+            if (repository == null || fileInfo == null)
             {
                 this.Text = sb.ToString();
                 this.checkInMenuItem.Enabled = false;
