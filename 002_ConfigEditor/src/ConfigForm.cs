@@ -297,7 +297,6 @@ namespace ConfigEditor {
             this.repository = repository;
             this.repositoryUserAccount = repositoryUser;
             this.fileInfo = fileInfo;
-            this.AddChangeLog("");
 
             this.localConfigurationPath = Path.Combine(this.aceDataFolder, RepositoryFileType.CFG.ToString());
             if (!Directory.Exists(this.localConfigurationPath)) {
@@ -314,6 +313,7 @@ namespace ConfigEditor {
                                          fileInfo.Version, RepositoryFileType.CFG)) {
                 this.configuration = new AceConfiguration();
                 this.configuration.ParseFromXml(this.localConfigurationPath);
+                this.AddChangeLog("");
                 string requiredTemplateName = this.configuration.Properties.BaseTemplateName;
 
                 if (!string.IsNullOrEmpty(requiredTemplateName)) {
