@@ -415,7 +415,7 @@ namespace EvvoNia {
                 // EncodPRO expects the byte count for the table to appear 
                 // just before the number of rows 
                 int bytesPerRow = 0;
-                for (int i = 0; i < colCount; i++) {
+                for (int i = 0; i < TableColumns.Count; i++) {
                     AceCfgObjectField col = TableColumns[i];
                     if (col.DataType != AceFieldTypes.COMMENT) {
                         bytesPerRow += GetFieldSize(col.DataType, col.StringWidth);
@@ -433,7 +433,7 @@ namespace EvvoNia {
 
             // write the table data to the output
             for (int row = 0; row < rowCount; row++) {
-                for (int col = 0; col < colCount; col++) {
+                for (int col = 0; col < TableColumns.Count; col++) {
                     AceCfgObjectField column = TableColumns[col];
                     if (column.DataType == AceFieldTypes.COMMENT) {
                         continue;
