@@ -153,5 +153,21 @@ namespace ACE.Tests
             Assert.Equal(new[] { "A", "B" }, table.TableColumns[1].Values);
             Assert.Equal(9, table.TableColumns[1].StringWidth);
         }
+
+        [Theory]
+        [InlineData("<TR><TD>1</TD><TD>A</TD></TR>", "1", "A")]
+        [InlineData("<TR><TD>1</TD></TR>", "1", "")]
+        [InlineData("<TR><TD>1</TD><TD>A</TD><TD>X</TD></TR>", "1", "A")]
+        [InlineData("<TR /><TR><TD>2</TD><TD>B</TD></TR>", "2", "B")]
+        public void TableRowsAreReadByPosition(string rows, string point, string tag)
+        {
+            System.Xml.XmlDocument xml = new System.Xml.XmlDocument();
+            xml.LoadXml("<Field Name='Points' Type='TABLE'><TABLE><THEAD><TH Name='Point' Type='UINT16' /><TH Name='Tag' Type='STRING' Width='9' /><TH Name='Bad' /></THEAD>" + rows + "</TABLE></Field>");
+
+            AceCfgObjectField field = new AceCfgObjectField(xml.DocumentElement);
+
+            Assert.Equal(2, field.TableColumns.Count);
+            Assert.Equal(new[] { point, tag }, field.TableColumns.Select(c => c.Values.Single()));
+        }
     }
 }

@@ -170,6 +170,7 @@ Value=0
             Assert.Equal(new[] { "1", "2" }, port.Fields[0].TableDefinition.Select(f => f.DefaultValue));
             Assert.Equal(new[] { "Point", "Tag" }, port.Fields[1].TableDefinition.Select(f => f.Name));
             Assert.Equal(100, port.Fields[1].TableDefinition[0].MaxValue);
+            Assert.Null(template.FindNodeOfType("VALVE"));
         }
 
         [Fact]
@@ -231,6 +232,21 @@ Value=0
             AceCfgNode port2 = configuration.FindNode("Port2");
             Assert.Equal(new object[] { 2, false, false }, new object[] { port2.Instance, port2.Enabled, port2.IsUffExternal });
             Assert.Empty(port2.Fields);
+        }
+
+        [Theory]
+        [InlineData("@@PORT01.DAT@@", "Station,Port2")]
+        [InlineData("POINTS.ODF", "Station,Port2")]
+        [InlineData("@@pump.tdf@@", "")]
+        [InlineData("PUMP1.CFG", "")]
+        public void LegacyCfgParserSkipsWhatItCannotRead(string missingFile, string expectedNodes)
+        {
+            string root = WriteLegacyFolder();
+            File.Delete(Path.Combine(root, "Configs", "PUMP1.CFG", missingFile));
+
+            AceConfiguration configuration = new LegacyCfgParser(root).Parse("PUMP1.CFG");
+
+            Assert.Equal(expectedNodes, configuration.Nodes == null ? "" : string.Join(",", new[] { configuration.Nodes.Name }.Concat(configuration.Nodes.Children.Select(c => c.Name))));
         }
 
         [Fact]
