@@ -6,11 +6,17 @@ namespace ACE.Tests
 {
     public class CrcTests
     {
-        [Fact]
-        public void Crc16CcittOfTheCheckString()
+        [Theory]
+        [InlineData(InitialCrcValue.Zeros, 0x31C3)]
+        [InlineData(InitialCrcValue.NonZero1, 0x29B1)]
+        [InlineData(InitialCrcValue.NonZero2, 0xE5CC)]
+        public void Crc16CcittOfTheCheckString(InitialCrcValue initialValue, int expected)
         {
-            ushort crc = new Crc16Ccitt(InitialCrcValue.Zeros).ComputeChecksum(Encoding.ASCII.GetBytes("123456789"));
-            Assert.Equal(0x31C3, crc);
+            Crc16Ccitt crc16 = new Crc16Ccitt(initialValue);
+            byte[] check = Encoding.ASCII.GetBytes("123456789");
+
+            Assert.Equal(expected, crc16.ComputeChecksum(check));
+            Assert.Equal(new[] { (byte)(expected >> 8), (byte)expected }, crc16.ComputeChecksumBytes(check));
         }
     }
 }
