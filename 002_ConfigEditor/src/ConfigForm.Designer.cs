@@ -71,6 +71,7 @@ namespace ConfigEditor {
             this.toolsToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.legacyToolStripMenuItem1 = new System.Windows.Forms.ToolStripMenuItem();
             this.uploadMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+            this.compileUffMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.compileMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.renameNodeToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             ((System.ComponentModel.ISupportInitialize)(this.splitContainerMain)).BeginInit();
@@ -563,6 +564,7 @@ namespace ConfigEditor {
             // 
             this.legacyToolStripMenuItem1.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
             this.uploadMenuItem,
+            this.compileUffMenuItem,
             this.compileMenuItem});
             this.legacyToolStripMenuItem1.MergeAction = System.Windows.Forms.MergeAction.MatchOnly;
             this.legacyToolStripMenuItem1.Name = "legacyToolStripMenuItem1";
@@ -578,6 +580,11 @@ namespace ConfigEditor {
             this.uploadMenuItem.Size = new System.Drawing.Size(238, 22);
             this.uploadMenuItem.Text = "&Upload UFF to Device...";
             this.uploadMenuItem.Click += new System.EventHandler(this.uploadMenuItem_Click);
+            this.compileUffMenuItem.MergeAction = System.Windows.Forms.MergeAction.Insert;
+            this.compileUffMenuItem.MergeIndex = 3;
+            this.compileUffMenuItem.Name = "compileUffMenuItem";
+            this.compileUffMenuItem.Text = "&Compile UFF";
+            this.compileUffMenuItem.Click += new System.EventHandler(this.compileMenuItem_Click);
             // 
             // compileMenuItem
             // 
@@ -682,6 +689,7 @@ namespace ConfigEditor {
         private System.Windows.Forms.ToolStripMenuItem toolsToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem legacyToolStripMenuItem1;
         private System.Windows.Forms.ToolStripMenuItem uploadMenuItem;
+        private System.Windows.Forms.ToolStripMenuItem compileUffMenuItem;
         private System.Windows.Forms.ToolStripMenuItem compileMenuItem;
         private System.Windows.Forms.ToolStripMenuItem renameNodeToolStripMenuItem;
     }
