@@ -76,7 +76,14 @@ namespace FieldBase
             set { LabelName.Width = value; }
         }
 
-        public virtual string FieldValue { get; set; }
+        /// <summary>
+        /// The configured value; controls with an editor show and edit it there instead.
+        /// </summary>
+        public virtual string FieldValue
+        {
+            get { return fieldConfiguration.Value; }
+            set { fieldConfiguration.Value = value; }
+        }
         #endregion
 
         #region Virtual Methods and Event Handlers
