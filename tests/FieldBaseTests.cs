@@ -69,8 +69,9 @@ namespace ACE.Tests
 
         private static string Error(FieldBase.FieldBase control)
         {
-            ErrorProvider errorProvider = (ErrorProvider)typeof(FieldBase.FieldBase).GetField("errorProvider", Any).GetValue(control);
-            return errorProvider.GetError(control.Controls["LabelName"]);
+            Control name = control.Controls["LabelName"];
+            ToolTip toolTip = (ToolTip)typeof(FieldBase.FieldBase).GetField("toolTipHelp", Any).GetValue(control);
+            return name.ForeColor == System.Drawing.Color.Red ? toolTip.GetToolTip(name) : string.Empty;
         }
 
         private static void AddRow(AceCfgObjectField table, string point, string tag)

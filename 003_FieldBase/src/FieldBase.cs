@@ -103,11 +103,12 @@ namespace FieldBase
         }
 
         /// <summary>
-        /// Shows a validation error in the name area; an empty message clears it.
+        /// Shows a validation error in the name area: the name turns red and its tooltip shows the
+        /// message instead of the hover help. An empty message clears it.
         /// </summary>
         public void SetErrorMessage(string message)
         {
-            errorProvider.SetError(LabelName, message ?? string.Empty);
+            toolTipHelp.SetToolTip(LabelName, string.IsNullOrEmpty(message) ? GetHoverHelpText() : message);
             LabelName.ForeColor = string.IsNullOrEmpty(message) ? SystemColors.ControlText : Color.Red;
         }
 
@@ -141,14 +142,12 @@ namespace FieldBase
 
         private System.Windows.Forms.Label LabelName;
         private System.Windows.Forms.ToolTip toolTipHelp;
-        private System.Windows.Forms.ErrorProvider errorProvider;
 
         private void InitializeComponent()
         {
             this.components = new System.ComponentModel.Container();
             this.LabelName = new System.Windows.Forms.Label();
             this.toolTipHelp = new System.Windows.Forms.ToolTip(this.components);
-            this.errorProvider = new System.Windows.Forms.ErrorProvider(this.components);
             this.SuspendLayout();
             // 
             // LabelName
@@ -160,11 +159,6 @@ namespace FieldBase
             this.LabelName.Size = new System.Drawing.Size(118, 25);
             this.LabelName.TabIndex = 0;
             this.LabelName.Text = "Name";
-            // 
-            // errorProvider
-            // 
-            this.errorProvider.BlinkStyle = System.Windows.Forms.ErrorBlinkStyle.NeverBlink;
-            this.errorProvider.ContainerControl = this;
             // 
             // FieldBase
             // 
