@@ -239,7 +239,7 @@ namespace TemplateEditor
         {
             string nodeName = this.contextTreeNode.Text;
             AceNodeType node = template.FindNodeOfType(nodeName);
-            AceNodeType parentNode = template.FindNodeOfType(this.contextTreeNode.Parent.Text);
+            AceNodeType parentNode = this.contextTreeNode.Parent == null ? null : template.FindNodeOfType(this.contextTreeNode.Parent.Text);
             if (node != null)
             {
                 using (ObjectEditorDialog dlg = new ObjectEditorDialog(node, template, imageList))
@@ -254,7 +254,7 @@ namespace TemplateEditor
 
                         // The parent's Children list stores names, so the entry under the old name
                         // is replaced with the edited name.
-                        int childIndex = parentNode.Children.FindIndex(child =>
+                        int childIndex = parentNode == null ? -1 : parentNode.Children.FindIndex(child =>
                             {
                                 return child.Equals(nodeName, StringComparison.OrdinalIgnoreCase);
                             }
@@ -266,6 +266,10 @@ namespace TemplateEditor
                         // ReplaceChild is keyed by the pre-edit node's TypeName, which still holds
                         // the old name here.
                         template.ReplaceChild(node.TypeName, editedNode); 
+                        if (parentNode == null)
+                        {
+                            template.RootNodeType = editedNode.TypeName;
+                        }
                         if(dlg.iconsChanged)
                         {
                             LoadImages();
@@ -290,12 +294,16 @@ namespace TemplateEditor
             AceNodeType node = template.FindNodeOfType(oldName);
             node.TypeName = nodeName;
             template.ReplaceChild(oldName, node);
+            if (this.contextTreeNode.Parent == null)
+            {
+                template.RootNodeType = nodeName;
+            }
 
             // also have to edit the Children collection of the parent
-            AceNodeType parentNode = template.FindNodeOfType(this.contextTreeNode.Parent.Text);
+            AceNodeType parentNode = this.contextTreeNode.Parent == null ? null : template.FindNodeOfType(this.contextTreeNode.Parent.Text);
             // The parent's Children list holds names, not objects, so the renamed entry has to be
             // found case-insensitively and replaced.
-            int childIndex = parentNode.Children.FindIndex(child =>
+            int childIndex = parentNode == null ? -1 : parentNode.Children.FindIndex(child =>
             {
                 return child.Equals(oldName, StringComparison.OrdinalIgnoreCase);
             }
@@ -303,6 +311,10 @@ namespace TemplateEditor
             if (node != null && childIndex > -1)
             {
                 parentNode.Children[childIndex] = nodeName;
+            }
+            if (!e.CancelEdit)
+            {
+                IsFileModified = true;
             }
         }
 
