@@ -753,7 +753,7 @@ namespace TemplateEditor
             if (Directory.Exists(folderName))
             {
                 DirectoryInfo dir = new DirectoryInfo(folderName);
-                FileInfo[] files = dir.GetFiles("*.ico");
+                FileInfo[] files = Array.FindAll(dir.GetFiles(), file => file.Extension.Equals(".ico", StringComparison.OrdinalIgnoreCase));
                 // The list is cleared before reloading so a re-import does not collide with
                 // existing keys.
                 imageList.Images.Clear();
