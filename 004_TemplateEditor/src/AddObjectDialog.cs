@@ -46,7 +46,8 @@ namespace TemplateEditor
         public string SelectedObjectName { get; set; }
 
         /// <summary>
-        /// Lists the template's types that are not yet children of the parent.
+        /// Lists the template's types that are not yet children of the parent and do not lead back
+        /// to it, since a cycle would make the object tree endless.
         /// </summary>
         private void FillExistingList()
         {
@@ -55,7 +56,7 @@ namespace TemplateEditor
             names.Sort(StringComparer.OrdinalIgnoreCase);
             foreach (string name in names)
             {
-                if (IsChildOfParent(name))
+                if (parentType != null && (IsChildOfParent(name) || Reaches(name, new HashSet<string>(StringComparer.OrdinalIgnoreCase))))
                 {
                     continue;
                 }
@@ -72,6 +73,23 @@ namespace TemplateEditor
         private bool IsChildOfParent(string typeName)
         {
             return parentType != null && parentType.Children.Exists(child => child.Equals(typeName, StringComparison.OrdinalIgnoreCase));
+        }
+
+        /// <summary>
+        /// True when the parent's type is typeName or lies below it through the Children lists.
+        /// </summary>
+        private bool Reaches(string typeName, HashSet<string> visited)
+        {
+            if (typeName.Equals(parentType.TypeName, StringComparison.OrdinalIgnoreCase))
+            {
+                return true;
+            }
+            AceNodeType type = template.FindNodeOfType(typeName);
+            if (type == null || !visited.Add(typeName))
+            {
+                return false;
+            }
+            return type.Children.Exists(child => Reaches(child, visited));
         }
 
         private void FillOdfList()
@@ -183,9 +201,9 @@ namespace TemplateEditor
                 {
                     name = existing.TypeName;
                 }
-                if (IsChildOfParent(name))
+                if (parentType != null && (IsChildOfParent(name) || Reaches(name, new HashSet<string>(StringComparer.OrdinalIgnoreCase))))
                 {
-                    messageLabel.Text = string.Format("{0} is already a child of this object.", name);
+                    messageLabel.Text = string.Format("{0} is already a child of this object or lies above it.", name);
                     return;
                 }
             }

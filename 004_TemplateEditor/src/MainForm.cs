@@ -188,7 +188,7 @@ namespace TemplateEditor
                 {
                     // Only the tree node and the parent's Children entry are removed. This method
                     // leaves the deleted node's own definition in the template.
-                    this.tvw.Nodes.Remove(contextTreeNode);
+                    contextTreeNode.Remove();
                     string childName = node.TypeName;
                     string parentName = parentNode.Text;
                     node = this.template.FindNodeOfType(parentName);
