@@ -29,10 +29,15 @@ namespace EvvoNia
             get { return aceHomeFolder; }
             set
             {
-                aceHomeFolder = value ?? string.Empty;
-                folderTextBox.Text = aceHomeFolder;
-                ListConfigurations();
+                folderTextBox.Text = value ?? string.Empty;
+                folderTextBox_TextChanged(folderTextBox, EventArgs.Empty);
             }
+        }
+
+        private void folderTextBox_TextChanged(object sender, EventArgs e)
+        {
+            aceHomeFolder = folderTextBox.Text;
+            ListConfigurations();
         }
 
         public List<string> SelectedConfigurationNames
@@ -109,9 +114,9 @@ namespace EvvoNia
             // 
             this.folderTextBox.Location = new System.Drawing.Point(12, 30);
             this.folderTextBox.Name = "folderTextBox";
-            this.folderTextBox.ReadOnly = true;
             this.folderTextBox.Size = new System.Drawing.Size(279, 20);
             this.folderTextBox.TabIndex = 1;
+            this.folderTextBox.TextChanged += new System.EventHandler(this.folderTextBox_TextChanged);
             // 
             // browseButton
             // 

@@ -40,7 +40,6 @@ namespace TemplateEditor
             existingListView.SmallImageList = imageList;
             FillExistingList();
             legacyFolderTextBox.Text = aceLegacyFolder ?? string.Empty;
-            FillOdfList();
         }
 
         public string SelectedObjectName { get; set; }
@@ -121,10 +120,14 @@ namespace TemplateEditor
                 if (dlg.ShowDialog() == DialogResult.OK)
                 {
                     legacyFolderTextBox.Text = dlg.SelectedPath;
-                    FillOdfList();
                     legacyRadioButton.Checked = true;
                 }
             }
+        }
+
+        private void legacyFolderTextBox_TextChanged(object sender, EventArgs e)
+        {
+            FillOdfList();
         }
 
         private void existingListView_SelectedIndexChanged(object sender, EventArgs e)
@@ -306,9 +309,9 @@ namespace TemplateEditor
             // 
             this.legacyFolderTextBox.Location = new System.Drawing.Point(12, 280);
             this.legacyFolderTextBox.Name = "legacyFolderTextBox";
-            this.legacyFolderTextBox.ReadOnly = true;
             this.legacyFolderTextBox.Size = new System.Drawing.Size(339, 20);
             this.legacyFolderTextBox.TabIndex = 5;
+            this.legacyFolderTextBox.TextChanged += new System.EventHandler(this.legacyFolderTextBox_TextChanged);
             // 
             // browseButton
             // 
