@@ -817,6 +817,7 @@ namespace TemplateEditor
             // 
             // ObjectEditorDialog
             // 
+            this.AcceptButton = this.okButton;
             this.CancelButton = this.cancelButton;
             this.ClientSize = new System.Drawing.Size(700, 565);
             this.Controls.Add(this.nameLabel);
