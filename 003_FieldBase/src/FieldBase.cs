@@ -94,7 +94,15 @@ namespace FieldBase
 
         public virtual string GetHelpText()
         {
-            return fieldTemplate == null ? string.Empty : fieldTemplate.HelpText;
+            return HelpTextHeader();
+        }
+
+        /// <summary>
+        /// The field's name, data type and help text, as every field's help begins.
+        /// </summary>
+        protected string HelpTextHeader()
+        {
+            return string.Format("({0}){1}{2}{1}{1}{3}{1}", fieldTemplate.Name, Environment.NewLine, fieldTemplate.DataType, fieldTemplate.HelpText);
         }
 
         public virtual string GetHoverHelpText()

@@ -112,14 +112,7 @@ namespace FieldBase
 
         public override string GetHelpText()
         {
-            StringBuilder sb = new StringBuilder();
-
-            sb.AppendFormat("({0})", fieldTemplate.Name);
-            sb.AppendLine();
-            sb.AppendFormat("{0}", fieldTemplate.DataType.ToString());
-            sb.AppendLine();
-            sb.AppendLine();
-            sb.AppendLine(fieldTemplate.HelpText);
+            StringBuilder sb = new StringBuilder(HelpTextHeader());
 
             sb.AppendLine();
             foreach (KeyValuePair<string, string> option in fieldTemplate.Options)
@@ -129,11 +122,6 @@ namespace FieldBase
             }
 
             return (sb.ToString());
-        }
-
-        public override string GetHoverHelpText()
-        {
-            return fieldTemplate.HelpText;
         }
         #endregion
 
