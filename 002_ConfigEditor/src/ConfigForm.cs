@@ -1251,7 +1251,7 @@ namespace ConfigEditor {
                     // The configuration node and its subtree are removed by name first, then the
                     // tree node is removed.
                     this.configuration.DeleteNode(selNode.Text);
-                    this.tvw.Nodes.Remove(selNode);
+                    selNode.Remove();
                     AddChangeLog("Removed object " + selNode.Text);
                     IsFileModified = true;
                 }
@@ -1944,7 +1944,7 @@ namespace ConfigEditor {
         }
 
         private void pasteNode(object sender, EventArgs e) {
-            if ((this.tvw.SelectedNode != null) && (this.tvw.SelectedNode.Parent != null)) {
+            if (this.tvw.SelectedNode != null) {
                 ToolStripItem menuItem = sender as ToolStripItem;
                 if (menuItem != null) {
 

@@ -60,7 +60,12 @@ namespace ConfigEditor {
 
             string folderName = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Selnerel", "ACE", "Images");
             if (Directory.Exists(folderName)) {
-                foreach (FileInfo info in new DirectoryInfo(folderName).GetFiles("*.ico")) {
+                foreach (FileInfo info in new DirectoryInfo(folderName).GetFiles()) {
+                    // The extension is compared without case, as Windows matches "*.ico".
+                    if (!info.Extension.Equals(".ico", StringComparison.OrdinalIgnoreCase)) {
+                        continue;
+                    }
+
                     // The bitmap copy releases the file, so the Template Editor can overwrite it.
                     using (Image imgInFile = Image.FromFile(info.FullName)) {
                         this.imageList.Images.Add(info.Name.ToUpper(), new Bitmap(imgInFile));
@@ -184,6 +189,8 @@ namespace ConfigEditor {
         }
 
         private void MDIParent_MdiChildActivate(object sender, EventArgs e) {
+            // The Legacy menu holds only the items the active child merges in.
+            this.legacyMenu.Visible = this.ActiveMdiChild != null;
             RefreshToolbar();
         }
 
@@ -647,8 +654,8 @@ namespace ConfigEditor {
             // 
             // legacyMenu
             // 
-            // Holds only the items the active child merges in.
             this.legacyMenu.Name = "legacyMenu";
+            this.legacyMenu.Visible = false;
             this.legacyMenu.Size = new System.Drawing.Size(55, 20);
             this.legacyMenu.Text = "Legacy";
             // 

@@ -1,0 +1,519 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using ConfigEditor;
+using EvvoNia;
+using Xunit;
+using static ACE.Tests.ConfigEditorKit;
+
+namespace ACE.Tests
+{
+    /// <summary>
+    /// The jobs of the Configuration Editor's main window and its configuration windows, each from
+    /// a freshly started MDIParent on its own data folder.
+    /// </summary>
+    public class ConfigEditorTests : IDisposable
+    {
+        private readonly string data;
+        private readonly MDIParent main;
+
+        public ConfigEditorTests()
+        {
+            main = Start(out data);
+        }
+
+        public void Dispose()
+        {
+            Stop(main);
+        }
+
+        private ConfigForm OpenPlant(int channels)
+        {
+            return Open(main, MakeConfiguration(data, "Plant", channels));
+        }
+
+        private static AceCfgNode Node(ConfigForm child, string name)
+        {
+            return child.configuration.FindNode(name);
+        }
+
+        private static string NameIn(string path)
+        {
+            AceConfiguration configuration = new AceConfiguration();
+            configuration.ParseFromXml(path);
+            return configuration.Properties.Name;
+        }
+
+        private static string[] Children(TreeNode node)
+        {
+            return node.Nodes.Cast<TreeNode>().Select(n => n.Text).ToArray();
+        }
+
+        [Fact]
+        public void StartUsesTheSharedDataFolderAndTheIcons()
+        {
+            Assert.Equal(data, Get<string>(main, "aceDataFolder"));
+            Assert.True(Directory.Exists(Path.Combine(data, "CFG")));
+            ImageList images = Get<ImageList>(main, "imageList");
+            Assert.True(images.Images.ContainsKey("GENERIC.ICO") && images.Images.ContainsKey("DISABLED.ICO"));
+            Assert.Equal(new Size(16, 16), images.ImageSize);
+            Assert.True(main.IsMdiContainer);
+            Assert.False(Get<ToolStripButton>(main, "saveToolStripButton").Enabled);
+        }
+
+        [Fact]
+        public void NewConfigurationFromATemplate()
+        {
+            using (new ConfigEditorDialogs(ChooseFile(Path.Combine(data, "TMP", "Default.xml"))))
+            {
+                Get<ToolStripMenuItem>(main, "newConfigurationMenuItem").PerformClick();
+            }
+
+            ConfigForm child = (ConfigForm)main.ActiveMdiChild;
+            Assert.Equal("System", child.tvw.Nodes[0].Text);
+            Assert.Equal("Default", child.configuration.Properties.BaseTemplateName);
+            Assert.Equal("New File", child.Text);
+            Assert.True(Get<ToolStripButton>(main, "saveToolStripButton").Enabled);
+            Assert.True(Get<ToolStripMenuItem>(main, "legacyMenu").Visible);
+        }
+
+        [Fact]
+        public void OpenAConfiguration()
+        {
+            string path = MakeConfiguration(data, "Plant", 2);
+            using (new ConfigEditorDialogs(ChooseFile(path)))
+            {
+                Get<ToolStripMenuItem>(main, "openMenuItem").PerformClick();
+            }
+
+            ConfigForm child = (ConfigForm)main.ActiveMdiChild;
+            Assert.Equal("Plant", child.Text);
+            Assert.Equal(new[] { "Channel1", "Channel2" }, Children(child.tvw.Nodes[0]));
+            Assert.Equal("CHAN02.DAT", Node(child, "Channel2").DownloadFilename);
+            Assert.Equal(path, new ApplicationSettings().RecentFiles[0]);
+        }
+
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void OpenAsksForAMissingTemplate(bool locateIt)
+        {
+            string path = MakeConfiguration(data, "Plant", 1);
+            File.WriteAllText(path, File.ReadAllText(path).Replace("<BaseTemplate>Default<", "<BaseTemplate>Moved<"));
+            string moved = Path.Combine(TestEnvironment.NewFolder(), "Moved.xml");
+            File.Copy(DefaultTemplate, moved);
+
+            bool opened;
+            using (ConfigEditorDialogs dialogs = new ConfigEditorDialogs(locateIt ? ChooseFile(moved) : Press("Cancel"), Press("OK")))
+            {
+                opened = (bool)Call(main, "OpenConfiguration", path);
+                Assert.Contains("Locate the template file: Moved.xml", dialogs.Shown[0]);
+                if (!locateIt)
+                {
+                    Assert.Contains("Please import the template named: Moved", dialogs.Shown[1]);
+                }
+            }
+
+            Assert.Equal(locateIt, opened);
+            Assert.Equal(locateIt ? 1 : 0, main.MdiChildren.Length);
+        }
+
+        [Fact]
+        public void SelectAnObjectShowsItsFieldsAndAnEditIsLogged()
+        {
+            ConfigForm child = OpenPlant(1);
+            Select(child, "System");
+
+            FieldBase.FieldBase[] fields = Get<Panel>(child, "fieldsPanel").Controls.Cast<FieldBase.FieldBase>().Reverse().ToArray();
+            Assert.Equal(new[] { "SiteName", "Address", "Timeout", "Mode" }, fields.Select(f => f.FieldName));
+            Assert.Equal(new[] { typeof(FieldBase.FieldText), typeof(FieldBase.FieldIpAddress), typeof(FieldBase.FieldNumber), typeof(FieldBase.FieldSelection) },
+                fields.Select(f => f.GetType()));
+
+            Call(child, "OnFieldEnter", fields[0], EventArgs.Empty);
+            fields[0].FieldValue = "PLANT";
+            Call(child, "OnFieldLeave", fields[0], EventArgs.Empty);
+
+            Assert.Equal("PLANT", Node(child, "System").FindField("SiteName").Value);
+            Assert.Equal("Plant*", child.Text);
+            Assert.Contains("Changed SiteName from 'SITE' to 'PLANT' (System)", child.changeLog);
+        }
+
+        [Fact]
+        public void EditTheObjectHeader()
+        {
+            ConfigForm child = OpenPlant(1);
+            TreeNode channel = Select(child, "Channel1");
+            AceCfgNode node = Node(child, "Channel1");
+
+            Get<TextBox>(child, "TextBoxDescription").Text = "North pump";
+            Get<CheckBox>(child, "CheckBoxEnabled").Checked = false;
+            Get<CheckBox>(child, "CheckBoxUffExternal").Checked = true;
+            TextBox instance = Get<TextBox>(child, "TextBoxInstanceNumber");
+            instance.Text = "5";
+            CancelEventArgs validating = new CancelEventArgs();
+            Call(child, "TextBoxInstanceNumber_Validating", instance, validating);
+
+            Assert.Equal("North pump", node.Description);
+            Assert.Equal("North pump", channel.ToolTipText);
+            Assert.False(node.Enabled);
+            Assert.Equal(Get<ImageList>(main, "imageList").Images.IndexOfKey("DISABLED.ICO"), channel.ImageIndex);
+            Assert.True(node.IsUffExternal);
+            Assert.False(validating.Cancel);
+            Assert.Equal(5, node.Instance);
+            Assert.Equal("CHAN05.DAT", node.DownloadFilename);
+            Assert.Equal("Plant*", child.Text);
+
+            // The double-click editor of the description.
+            using (new ConfigEditorDialogs(f => { All(f).OfType<TextBox>().Single().Text = "South pump"; Press("OK")(f); }))
+            {
+                Handler(child, "description_Click");
+            }
+            Assert.Equal("South pump", node.Description);
+            Assert.Equal("South pump", Get<TextBox>(child, "TextBoxDescription").Text);
+        }
+
+        [Theory]
+        [InlineData("x", "properly formatted integer")]
+        [InlineData("17", "between 1 and 16")]
+        [InlineData("2", "already in use")]
+        public void AWrongInstanceNumberIsRefused(string value, string message)
+        {
+            ConfigForm child = OpenPlant(2);
+            Select(child, "Channel1");
+            TextBox instance = Get<TextBox>(child, "TextBoxInstanceNumber");
+            instance.Text = value;
+            CancelEventArgs validating = new CancelEventArgs();
+
+            using (ConfigEditorDialogs dialogs = new ConfigEditorDialogs(Press("OK")))
+            {
+                Call(child, "TextBoxInstanceNumber_Validating", instance, validating);
+                Assert.Contains(message, dialogs.Shown.Single());
+            }
+            Assert.True(validating.Cancel);
+        }
+
+        [Fact]
+        public void ObjectHelp()
+        {
+            ConfigForm child = OpenPlant(1);
+            Select(child, "Channel1");
+
+            using (ConfigEditorDialogs dialogs = new ConfigEditorDialogs(Press("OK")))
+            {
+                Handler(child, "buttonObjectHelp_Click");
+                string help = dialogs.Shown.Single();
+                Assert.StartsWith("Help: (Channel)", help);
+                Assert.Contains("One channel of the system", help);
+                Assert.Contains("Minimum Instance: 1", help);
+                Assert.Contains("Maximum Instance: 16", help);
+            }
+        }
+
+        private static Button TableButton(ConfigForm child)
+        {
+            FieldBase.FieldTable table = Get<Panel>(child, "fieldsPanel").Controls.OfType<FieldBase.FieldTable>().Single();
+            return Get<Button>(table, "TableButton");
+        }
+
+        [Fact]
+        public void EditATable()
+        {
+            ConfigForm child = OpenPlant(1);
+            Select(child, "Channel1");
+            string folder = TestEnvironment.NewFolder();
+            string export = Path.Combine(folder, "export.csv");
+            string import = Path.Combine(folder, "import.csv");
+            File.WriteAllLines(import, new[] { "Point,Tag", "7,P7", "8,\"P,8\"" });
+            List<int> rows = new List<int>();
+
+            Action<Form> edit = form =>
+            {
+                DataGridView grid = Get<DataGridView>(form, "DataGrid");
+                Action<string> press = name => { Get<Button>(form, name).PerformClick(); rows.Add(grid.Rows.Count); };
+                press("AppendButton");
+                grid.Rows[0].Cells[1].Value = "A";
+                press("AppendButton");
+                grid.CurrentCell = grid.Rows[0].Cells[0];
+                press("InsertButton");
+                press("DeleteButton");
+                Get<ToolStripMenuItem>(form, "copyTableMenuItem").PerformClick();
+                Get<ToolStripMenuItem>(form, "pasteAppendMenuItem").PerformClick();
+                rows.Add(grid.Rows.Count);
+                press("ExportButton");
+                press("buttonImport");
+                Get<Button>(form, "OkButton").PerformClick();
+            };
+
+            using (new ConfigEditorDialogs(edit, ChooseFile(export), ChooseFile(import)))
+            {
+                TableButton(child).PerformClick();
+            }
+
+            Assert.Equal(new[] { 1, 2, 3, 2, 4, 4, 2 }, rows);
+            Assert.Equal("Point,Tag", File.ReadAllLines(export)[0]);
+            Assert.Equal(5, File.ReadAllLines(export).Length);
+            AceCfgObjectField points = Node(child, "Channel1").FindField("Points");
+            Assert.Equal(new[] { "7", "8" }, points.TableColumns[0].Values);
+            Assert.Equal(new[] { "P7", "P,8" }, points.TableColumns[1].Values);
+            Assert.Equal("Edit Table (2)", TableButton(child).Text);
+            Assert.Equal("Plant*", child.Text);
+            Assert.Contains("Modified Points (Channel1)", child.changeLog);
+        }
+
+        [Fact]
+        public void CancelATableEdit()
+        {
+            ConfigForm child = OpenPlant(1);
+            Select(child, "Channel1");
+
+            Action<Form> edit = form =>
+            {
+                Get<Button>(form, "AppendButton").PerformClick();
+                Get<DataGridView>(form, "DataGrid").Rows[0].Cells[1].Value = "A";
+                Get<Button>(form, "ButtonCancel").PerformClick();
+            };
+            using (ConfigEditorDialogs dialogs = new ConfigEditorDialogs(edit, Press("Yes")))
+            {
+                TableButton(child).PerformClick();
+                Assert.StartsWith("Close table without saving?", dialogs.Shown[1]);
+            }
+
+            Assert.Empty(Node(child, "Channel1").FindField("Points").TableColumns[0].Values);
+            Assert.Equal("Plant", child.Text);
+        }
+
+        [Fact]
+        public void DeleteAnObject()
+        {
+            ConfigForm child = OpenPlant(2);
+            Select(child, "Channel2");
+
+            using (ConfigEditorDialogs dialogs = new ConfigEditorDialogs(Press("Yes")))
+            {
+                Handler(child, "deleteChildMenuItem_Click");
+                Assert.Contains("delete the object [Channel2]", dialogs.Shown.Single());
+            }
+
+            Assert.Equal(new[] { "Channel1" }, Children(child.tvw.Nodes[0]));
+            Assert.Null(Node(child, "Channel2"));
+            Assert.Equal("Plant*", child.Text);
+        }
+
+        [Fact]
+        public void CopyAndPasteAnObject()
+        {
+            ConfigForm child = OpenPlant(2);
+            Select(child, "Channel1");
+            Node(child, "Channel1").Description = "copied";
+            Handler(child, "copyNode");
+
+            // A right click on the parent builds the context menu that offers the paste.
+            TreeNode system = Select(child, "System");
+            Rectangle bounds = system.Bounds;
+            Call(child, "tvw_Click", child.tvw, new MouseEventArgs(MouseButtons.Right, 1, bounds.X + 2, bounds.Y + 2, 0));
+            Get<ToolStripMenuItem>(child, "pasteNodeToolStripMenuItem").PerformClick();
+
+            Assert.Equal(new[] { "Channel1", "Channel2", "Channel3" }, Children(child.tvw.Nodes[0]));
+            AceCfgNode pasted = Node(child, "Channel3");
+            Assert.Equal(3, pasted.Instance);
+            Assert.Equal("CHAN03.DAT", pasted.DownloadFilename);
+            Assert.Equal("copied", pasted.Description);
+            Assert.Contains("Copied Channel1 >> System (new inst# 3)", child.changeLog);
+        }
+
+        /// <summary>
+        /// Rename Node starts the tree's label edit; ending it raises AfterLabelEdit.
+        /// </summary>
+        private static void Rename(ConfigForm child, TreeNode node, string name)
+        {
+            child.tvw.SelectedNode = node;
+            Get<ToolStripMenuItem>(child, "renameNodeToolStripMenuItem").PerformClick();
+            All(child.tvw).OfType<TextBox>().Single().Text = name;
+            node.EndEdit(false);
+            Application.DoEvents();
+        }
+
+        [Fact]
+        public void RenameAnObject()
+        {
+            ConfigForm child = OpenPlant(2);
+            TreeNode channel = Select(child, "Channel1");
+
+            Rename(child, channel, "Pump");
+            using (ConfigEditorDialogs dialogs = new ConfigEditorDialogs(Press("OK")))
+            {
+                Rename(child, channel, "Channel2");
+                Assert.Contains("conficts with an existing object name", dialogs.Shown.Single());
+            }
+
+            Assert.Equal("Pump", channel.Text);
+            Assert.Equal("Pump", Node(child, "Pump").Name);
+            Assert.Null(Node(child, "Channel1"));
+            Assert.Equal(new[] { "Pump", "Channel2" }, child.configuration.Nodes.Children.Select(n => n.Name));
+        }
+
+        [Fact]
+        public void MoveUpAndDownFromTheToolbar()
+        {
+            ConfigForm child = OpenPlant(3);
+            Select(child, "Channel3");
+
+            Get<ToolStripButton>(main, "moveUpToolStripButton").PerformClick();
+            Assert.Equal(new[] { "Channel1", "Channel3", "Channel2" }, Children(child.tvw.Nodes[0]));
+            Assert.Equal(new[] { "Channel1", "Channel3", "Channel2" }, child.configuration.Nodes.Children.Select(n => n.Name));
+            Assert.Equal("Channel3", child.tvw.SelectedNode.Text);
+
+            Get<ToolStripButton>(main, "moveDownToolStripButton").PerformClick();
+            Get<ToolStripButton>(main, "moveDownToolStripButton").PerformClick();
+            Assert.Equal(new[] { "Channel1", "Channel2", "Channel3" }, child.configuration.Nodes.Children.Select(n => n.Name));
+            Assert.Equal(new[] { "Channel1", "Channel2", "Channel3" }, Children(child.tvw.Nodes[0]));
+            Assert.Contains("Moved object down (Channel3)", child.changeLog);
+        }
+
+        [Fact]
+        public void ExpandAndCollapseAllAndABranch()
+        {
+            ConfigForm child = OpenPlant(1);
+            TreeNode system = child.tvw.Nodes[0];
+
+            Get<ToolStripButton>(main, "collapseAllToolStripButton").PerformClick();
+            Assert.False(system.IsExpanded);
+            Get<ToolStripButton>(main, "expandAllToolStripButton").PerformClick();
+            Assert.True(system.IsExpanded);
+
+            Select(child, "System");
+            Handler(child, "collpaseBranch");
+            Assert.False(system.IsExpanded);
+            Handler(child, "expandBranch");
+            Assert.True(system.IsExpanded);
+        }
+
+        [Fact]
+        public void SaveSaveAsAndRecentFiles()
+        {
+            Call(main, "NewConfiguration", Path.Combine(data, "TMP", "Default.xml"));
+            ConfigForm child = (ConfigForm)main.ActiveMdiChild;
+            string first = Path.Combine(data, "CFG", "First.xml");
+            string second = Path.Combine(data, "CFG", "Second.xml");
+
+            using (new ConfigEditorDialogs(ChooseFile(first)))
+            {
+                Get<ToolStripButton>(main, "saveToolStripButton").PerformClick();
+            }
+            using (new ConfigEditorDialogs(ChooseFile(second)))
+            {
+                Handler(child, "saveAsItem_Click");
+            }
+
+            Assert.Equal("First", NameIn(first));
+            Assert.Equal("Second", NameIn(second));
+            Assert.Equal("Second", child.Text);
+            Assert.Equal(new[] { second, first }, new ApplicationSettings().RecentFiles);
+            ToolStripMenuItem recent = Get<ToolStripMenuItem>(main, "recentFilesMenuItem");
+            Assert.Equal(new[] { "&1 " + second, "&2 " + first }, recent.DropDownItems.Cast<ToolStripItem>().Select(i => i.Text));
+
+            recent.DropDownItems[1].PerformClick();
+            Assert.Equal(2, main.MdiChildren.Length);
+            Assert.Equal("First", main.ActiveMdiChild.Text);
+            Assert.Equal(new[] { first, second }, new ApplicationSettings().RecentFiles);
+        }
+
+        [Fact]
+        public void RecentFilesKeepEightAndDropAMissingFile()
+        {
+            for (int i = 0; i < 10; i++)
+            {
+                main.updateMRUList(Path.Combine(data, "CFG", i + ".xml"));
+            }
+            main.updateMRUList(Path.Combine(data, "CFG", "5.xml"));
+            List<string> recentFiles = new ApplicationSettings().RecentFiles;
+            Assert.Equal(new[] { "5", "9", "8", "7", "6", "4", "3", "2" }, recentFiles.Select(Path.GetFileNameWithoutExtension));
+
+            ToolStripMenuItem recent = Get<ToolStripMenuItem>(main, "recentFilesMenuItem");
+            using (ConfigEditorDialogs dialogs = new ConfigEditorDialogs(Press("OK")))
+            {
+                recent.DropDownItems[0].PerformClick();
+                Assert.Contains("no longer exists", dialogs.Shown.Single());
+            }
+            Assert.Equal(7, recent.DropDownItems.Count);
+            Assert.Empty(main.MdiChildren);
+        }
+
+        [Fact]
+        public void ShowTheChangeLog()
+        {
+            ConfigForm child = OpenPlant(1);
+            Rename(child, Select(child, "Channel1"), "Pump");
+            string log = null;
+
+            using (ConfigEditorDialogs dialogs = new ConfigEditorDialogs(f => { log = All(f).OfType<TextBox>().Single().Text; Press("OK")(f); }))
+            {
+                Get<ToolStripMenuItem>(child, "showChangeLogItem").PerformClick();
+                Assert.StartsWith("Change Log (Plant)", dialogs.Shown.Single());
+            }
+            Assert.Contains("Configuration: Plant", log);
+            Assert.Contains("Changed object name from Channel1 to Pump", log);
+        }
+
+        [Fact]
+        public void ImportALegacyConfiguration()
+        {
+            string legacy = TestEnvironment.NewFolder();
+            string folder = Path.Combine(legacy, "Configs", "PUMP1.CFG");
+            Directory.CreateDirectory(folder);
+            File.WriteAllLines(Path.Combine(folder, "PUMP1.CFG"), new[] { "[Configuration]", "Name=PUMP1", "OriginalTDFFile=Default.tdf" });
+            File.WriteAllLines(Path.Combine(folder, "@@Default.tdf@@"), new[] { "[Template]", "UFF=YES", "UFFName=PUMP.UFF", "Object0000=System",
+                "[System]", "ODFFile=System.odf", "DownFile=SYSTEM.DAT" });
+            File.WriteAllLines(Path.Combine(folder, "@@SYSTEM.DAT@@"), new[] { "[Object]", "Property0000=SiteName",
+                "[SiteName]", "DataType=STRING", "MaxChars=33", "Value=PUMPHOUSE" });
+            File.Copy(DefaultTemplate, Path.Combine(data, "TMP", "DEFAULT.xml"));
+
+            Call(main, "ImportLegacyConfigurations", legacy, new List<string> { "PUMP1" });
+
+            Assert.True(File.Exists(Path.Combine(data, "CFG", "PUMP1.xml")));
+            ConfigForm child = (ConfigForm)main.ActiveMdiChild;
+            Assert.Equal("PUMP1", child.Text);
+            Assert.Equal("PUMPHOUSE", Node(child, "System").FindField("SiteName").Value);
+            Assert.Equal("PUMP.UFF", child.configuration.Properties.UffFileName);
+        }
+
+        [Fact]
+        public void AceSettings()
+        {
+            ConfigForm child = OpenPlant(1);
+            string storage = TestEnvironment.NewFolder();
+            Action<Form> answer = form =>
+            {
+                SettingsDialog dialog = (SettingsDialog)form;
+                Assert.Equal(16, dialog.IconSize);
+                dialog.IconSize = 32;
+                dialog.AllowMinorErrors = true;
+                dialog.OpenChildMaximized = true;
+                dialog.LocalStorageLocation = storage;
+                Press("OK")(form);
+            };
+
+            using (new ConfigEditorDialogs(answer))
+            {
+                Get<ToolStripMenuItem>(main, "settingsMenuItem").PerformClick();
+            }
+
+            ApplicationSettings settings = new ApplicationSettings();
+            Assert.Equal(32, settings.IconSize);
+            Assert.True(settings.AllowMinorErrors);
+            Assert.True(settings.OpenChildMaximized);
+            Assert.Equal(storage, settings.LocalStorageLocation);
+            Assert.Equal(Path.Combine(storage, "ACE"), Get<string>(main, "aceDataFolder"));
+            Assert.True(Directory.Exists(Path.Combine(storage, "ACE", "TMP")));
+            ImageList images = Get<ImageList>(main, "imageList");
+            Assert.Equal(new Size(32, 32), images.ImageSize);
+            Assert.Equal(2, images.Images.Count);
+            Assert.Equal(42, child.tvw.ItemHeight);
+            Assert.True(child.AllowSoftError);
+        }
+    }
+}
