@@ -122,6 +122,42 @@ namespace ACE.Tests
             Assert.Equal(locateIt ? 1 : 0, main.MdiChildren.Length);
         }
 
+        private static Action<Form> Choose(string name, List<string> questions)
+        {
+            return form =>
+            {
+                questions.Add(((TemplateNodeChooser)form).InfoLabel.Text);
+                ((TemplateNodeChooser)form).NodeComboBox.Text = name;
+                form.DialogResult = DialogResult.OK;
+            };
+        }
+
+        [Fact]
+        public void OpenResolvesAMismatchedTypeAndProperty()
+        {
+            string path = MakeConfiguration(data, "Plant", 1);
+            File.WriteAllText(path, File.ReadAllText(path).Replace("Type=\"Channel\"", "Type=\"Chanel\"").Replace("Name=\"Label\"", "Name=\"Labl\""));
+            ConfigForm child;
+            List<string> questions = new List<string>();
+
+            using (new ConfigEditorDialogs(Choose("Channel", questions), Choose("Label", questions)))
+            {
+                child = Open(main, path);
+                Select(child, "Channel1");
+            }
+
+            Assert.StartsWith("Template missing the type: Chanel under System.", questions[0]);
+            Assert.StartsWith("Template does not include the property: Labl.", questions[1]);
+            AceCfgNode node = Node(child, "Channel1");
+            Assert.Equal("Channel", node.ObjectType);
+            Assert.NotNull(node.FindField("Label"));
+            Assert.Contains("Replaced mismatched node 'Chanel' with 'Channel'", child.changeLog);
+            Assert.Contains("Changed mismatched property 'Labl' to 'Label' (Channel1)", child.changeLog);
+            AceTemplate saved = new AceTemplate();
+            saved.ParseFromXml(Path.Combine(data, "TMP", "Default.xml"));
+            Assert.Equal("Channel", saved.DefaultProperties.mismatches["Chanel"]);
+        }
+
         [Fact]
         public void SelectAnObjectShowsItsFieldsAndAnEditIsLogged()
         {
