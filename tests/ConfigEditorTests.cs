@@ -396,6 +396,8 @@ namespace ACE.Tests
         public void MoveUpAndDownFromTheToolbar()
         {
             ConfigForm child = OpenPlant(3);
+            Assert.Null(child.tvw.SelectedNode);
+            Get<ToolStripButton>(main, "moveUpToolStripButton").PerformClick();
             Select(child, "Channel3");
 
             Get<ToolStripButton>(main, "moveUpToolStripButton").PerformClick();

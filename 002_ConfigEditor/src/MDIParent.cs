@@ -287,14 +287,15 @@ namespace ConfigEditor {
 
         private void moveUpToolStripButton_Click(object sender, EventArgs e) {
             ConfigForm child = this.ActiveMdiChild as ConfigForm;
-            if (child != null) {
+            // Moving needs a selected object; none is selected right after opening.
+            if ((child != null) && (child.tvw.SelectedNode != null)) {
                 child.moveUp();
             }
         }
 
         private void moveDownToolStripButton_Click(object sender, EventArgs e) {
             ConfigForm child = this.ActiveMdiChild as ConfigForm;
-            if (child != null) {
+            if ((child != null) && (child.tvw.SelectedNode != null)) {
                 child.moveDown();
             }
         }
