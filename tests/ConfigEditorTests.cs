@@ -79,6 +79,11 @@ namespace ACE.Tests
             Assert.Equal("New File", child.Text);
             Assert.True(Get<ToolStripButton>(main, "saveToolStripButton").Enabled);
             Assert.True(Get<ToolStripMenuItem>(main, "legacyMenu").Visible);
+
+            child.Close();
+            Application.DoEvents();
+            Assert.False(Get<ToolStripButton>(main, "saveToolStripButton").Enabled);
+            Assert.False(Get<ToolStripMenuItem>(main, "legacyMenu").Visible);
         }
 
         [Fact]

@@ -87,6 +87,8 @@ namespace ConfigEditor {
             };
             child.FormClosed += delegate (object sender, FormClosedEventArgs e) {
                 this.saveEnabled.Remove(child);
+                // Mono raises no MdiChildActivate when the last child closes.
+                this.BeginInvoke(new MethodInvoker(RefreshToolbar));
             };
 
             return child;
@@ -186,11 +188,11 @@ namespace ConfigEditor {
             this.collapseAllToolStripButton.Enabled = child != null;
             this.moveUpToolStripButton.Enabled = child != null;
             this.moveDownToolStripButton.Enabled = child != null;
+            // The Legacy menu holds only the items the active child merges in.
+            this.legacyMenu.Visible = child != null;
         }
 
         private void MDIParent_MdiChildActivate(object sender, EventArgs e) {
-            // The Legacy menu holds only the items the active child merges in.
-            this.legacyMenu.Visible = this.ActiveMdiChild != null;
             RefreshToolbar();
         }
 
