@@ -102,6 +102,23 @@ namespace ACE.Tests
             Assert.Equal(path, new ApplicationSettings().RecentFiles[0]);
         }
 
+        [Fact]
+        public void OpenRenamesAConfigurationToItsFileName()
+        {
+            string path = Path.Combine(data, "CFG", "Renamed.xml");
+            File.Move(MakeConfiguration(data, "Plant", 1), path);
+
+            using (ConfigEditorDialogs dialogs = new ConfigEditorDialogs(Press("OK")))
+            {
+                Open(main, path);
+                Assert.Contains("Updated configuration 'Name' property to match current filename.", dialogs.Shown.Single());
+            }
+
+            ConfigForm child = (ConfigForm)main.ActiveMdiChild;
+            Assert.Equal("Renamed", child.configuration.Properties.Name);
+            Assert.Equal("Renamed*", child.Text);
+        }
+
         [Theory]
         [InlineData(true)]
         [InlineData(false)]
@@ -529,10 +546,11 @@ namespace ACE.Tests
         {
             ConfigForm child = OpenPlant(1);
             string storage = TestEnvironment.NewFolder();
+            int shownIconSize = 0;
             Action<Form> answer = form =>
             {
                 SettingsDialog dialog = (SettingsDialog)form;
-                Assert.Equal(16, dialog.IconSize);
+                shownIconSize = dialog.IconSize;
                 dialog.IconSize = 32;
                 dialog.AllowMinorErrors = true;
                 dialog.OpenChildMaximized = true;
@@ -545,6 +563,7 @@ namespace ACE.Tests
                 Get<ToolStripMenuItem>(main, "settingsMenuItem").PerformClick();
             }
 
+            Assert.Equal(16, shownIconSize);
             ApplicationSettings settings = new ApplicationSettings();
             Assert.Equal(32, settings.IconSize);
             Assert.True(settings.AllowMinorErrors);
