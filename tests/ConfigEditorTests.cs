@@ -573,7 +573,7 @@ namespace ACE.Tests
             Assert.True(Directory.Exists(Path.Combine(storage, "ACE", "TMP")));
             ImageList images = Get<ImageList>(main, "imageList");
             Assert.Equal(new Size(32, 32), images.ImageSize);
-            Assert.Equal(2, images.Images.Count);
+            Assert.True(images.Images.ContainsKey("GENERIC.ICO"));
             Assert.Equal(42, child.tvw.ItemHeight);
             Assert.True(child.AllowSoftError);
         }
