@@ -61,6 +61,11 @@ namespace ACE.Tests
         /// </summary>
         public static void Stop(MDIParent main)
         {
+            if (main.IsDisposed)
+            {
+                return;
+            }
+
             foreach (Form child in main.MdiChildren)
             {
                 Set(child, "isFileModified", false);

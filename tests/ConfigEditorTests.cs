@@ -482,6 +482,26 @@ namespace ACE.Tests
             Assert.Equal(new[] { first, second }, new ApplicationSettings().RecentFiles);
         }
 
+        [Theory]
+        [InlineData("Cancel", true)]
+        [InlineData("No", false)]
+        public void ExitRunsTheSavePromptOfAModifiedChild(string answer, bool staysOpen)
+        {
+            ConfigForm child = OpenPlant(1);
+            Select(child, "System");
+            Get<TextBox>(child, "TextBoxDescription").Text = "changed";
+
+            using (ConfigEditorDialogs dialogs = new ConfigEditorDialogs(Press(answer)))
+            {
+                Get<ToolStripMenuItem>(main, "exitMenuItem").PerformClick();
+                Application.DoEvents();
+                Assert.StartsWith("ACE Configuration: Save changes to: Plant", dialogs.Shown.Single());
+            }
+
+            Assert.Equal(staysOpen, main.Visible);
+            Assert.Equal(staysOpen, main.MdiChildren.Contains(child));
+        }
+
         [Fact]
         public void RecentFilesKeepEightAndDropAMissingFile()
         {
