@@ -156,7 +156,7 @@ namespace ConfigEditor {
         /// </summary>
         public void updateMRUList(string path) {
             List<string> recentFiles = this.settings.RecentFiles;
-            recentFiles.RemoveAll(f => string.Equals(f, path, StringComparison.OrdinalIgnoreCase));
+            recentFiles.Remove(path);
             recentFiles.Insert(0, path);
             if (recentFiles.Count > maxRecentFiles) {
                 recentFiles.RemoveRange(maxRecentFiles, recentFiles.Count - maxRecentFiles);
