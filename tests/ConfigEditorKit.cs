@@ -26,15 +26,7 @@ namespace ACE.Tests
         public static MDIParent Start(out string data)
         {
             string storage = TestEnvironment.NewFolder();
-            ApplicationSettings settings = new ApplicationSettings();
-            settings.LocalStorageLocation = storage;
-            settings.RecentFiles = new List<string>();
-            settings.IconSize = 16;
-            settings.AllowMinorErrors = false;
-            settings.OpenChildMaximized = false;
-            settings.IsChildMaximized = false;
-            settings.CompileForHcp = false;
-            settings.Save();
+            ResetSettings(storage);
 
             string images = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Selnerel", "ACE", "Images");
             Directory.CreateDirectory(images);
@@ -57,25 +49,41 @@ namespace ACE.Tests
         }
 
         /// <summary>
-        /// Closes the window without the children's save prompts.
+        /// The settings as on a first start, with the given local storage folder.
+        /// </summary>
+        private static void ResetSettings(string storage)
+        {
+            ApplicationSettings settings = new ApplicationSettings();
+            settings.LocalStorageLocation = storage;
+            settings.RecentFiles = new List<string>();
+            settings.IconSize = 16;
+            settings.AllowMinorErrors = false;
+            settings.OpenChildMaximized = false;
+            settings.IsChildMaximized = false;
+            settings.CompileForHcp = false;
+            settings.Save();
+        }
+
+        /// <summary>
+        /// Closes the window without the children's save prompts and resets the settings, which
+        /// other tests share.
         /// </summary>
         public static void Stop(MDIParent main)
         {
-            if (main.IsDisposed)
+            if (!main.IsDisposed)
             {
-                return;
+                foreach (Form child in main.MdiChildren)
+                {
+                    Set(child, "isFileModified", false);
+                }
+                // A dialog raised while closing (e.g. a field's validation) is closed unanswered.
+                using (new ConfigEditorDialogs())
+                {
+                    main.Close();
+                    main.Dispose();
+                }
             }
-
-            foreach (Form child in main.MdiChildren)
-            {
-                Set(child, "isFileModified", false);
-            }
-            // A dialog raised while closing (e.g. a field's validation) is closed unanswered.
-            using (new ConfigEditorDialogs())
-            {
-                main.Close();
-                main.Dispose();
-            }
+            ResetSettings(TestEnvironment.Home);
         }
 
         /// <summary>
