@@ -76,7 +76,14 @@ namespace FieldBase
             set { LabelName.Width = value; }
         }
 
-        public virtual string FieldValue { get; set; }
+        /// <summary>
+        /// The configured value; controls with an editor show and edit it there instead.
+        /// </summary>
+        public virtual string FieldValue
+        {
+            get { return fieldConfiguration.Value; }
+            set { fieldConfiguration.Value = value; }
+        }
         #endregion
 
         #region Virtual Methods and Event Handlers
@@ -87,7 +94,15 @@ namespace FieldBase
 
         public virtual string GetHelpText()
         {
-            return fieldTemplate == null ? string.Empty : fieldTemplate.HelpText;
+            return HelpTextHeader();
+        }
+
+        /// <summary>
+        /// The field's name, data type and help text, as every field's help begins.
+        /// </summary>
+        protected string HelpTextHeader()
+        {
+            return string.Format("({0}){1}{2}{1}{1}{3}{1}", fieldTemplate.Name, Environment.NewLine, fieldTemplate.DataType, fieldTemplate.HelpText);
         }
 
         public virtual string GetHoverHelpText()
@@ -96,11 +111,12 @@ namespace FieldBase
         }
 
         /// <summary>
-        /// Shows a validation error in the name area; an empty message clears it.
+        /// Shows a validation error in the name area: the name turns red and its tooltip shows the
+        /// message instead of the hover help. An empty message clears it.
         /// </summary>
         public void SetErrorMessage(string message)
         {
-            errorProvider.SetError(LabelName, message ?? string.Empty);
+            toolTipHelp.SetToolTip(LabelName, string.IsNullOrEmpty(message) ? GetHoverHelpText() : message);
             LabelName.ForeColor = string.IsNullOrEmpty(message) ? SystemColors.ControlText : Color.Red;
         }
 
@@ -134,14 +150,12 @@ namespace FieldBase
 
         private System.Windows.Forms.Label LabelName;
         private System.Windows.Forms.ToolTip toolTipHelp;
-        private System.Windows.Forms.ErrorProvider errorProvider;
 
         private void InitializeComponent()
         {
             this.components = new System.ComponentModel.Container();
             this.LabelName = new System.Windows.Forms.Label();
             this.toolTipHelp = new System.Windows.Forms.ToolTip(this.components);
-            this.errorProvider = new System.Windows.Forms.ErrorProvider(this.components);
             this.SuspendLayout();
             // 
             // LabelName
@@ -153,11 +167,6 @@ namespace FieldBase
             this.LabelName.Size = new System.Drawing.Size(118, 25);
             this.LabelName.TabIndex = 0;
             this.LabelName.Text = "Name";
-            // 
-            // errorProvider
-            // 
-            this.errorProvider.BlinkStyle = System.Windows.Forms.ErrorBlinkStyle.NeverBlink;
-            this.errorProvider.ContainerControl = this;
             // 
             // FieldBase
             // 

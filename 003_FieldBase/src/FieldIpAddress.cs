@@ -1,11 +1,22 @@
-// SKELETON: to be written
-using System;
-using System.Collections.Generic;
-using System.Windows.Forms;
 using EvvoNia;
 
-namespace FieldBase {
-    public class FieldIpAddress : FieldBase {
-        public FieldIpAddress(AceFieldDefinition fieldTemplate, AceCfgObjectField fieldConfiguration) : base(fieldTemplate, fieldConfiguration) { }
+namespace FieldBase
+{
+    /// <summary>
+    /// Field control that edits a TCP/IP address (IPADDRESS) in a borderless text box, checked like
+    /// FieldText.
+    /// </summary>
+    public class FieldIpAddress : FieldText
+    {
+        public FieldIpAddress(AceFieldDefinition fieldTemplate, AceCfgObjectField fieldConfiguration)
+            : base(fieldTemplate, fieldConfiguration)
+        {
+            this.Name = "FieldIpAddress";
+        }
+
+        public override string GetHelpText()
+        {
+            return HelpTextHeader();
+        }
     }
 }
