@@ -50,28 +50,12 @@ namespace ConfigEditor {
         }
 
         /// <summary>
-        /// Fills the shared image list with the .ico files of the Images folder, keyed by the
-        /// upper-case file name, at the icon size of the settings.
+        /// Fills the shared image list with the icons of the Images folder, at the icon size of
+        /// the settings.
         /// </summary>
         private void LoadImages() {
-            this.imageList.Images.Clear();
             this.imageList.ColorDepth = ColorDepth.Depth32Bit;
-            this.imageList.ImageSize = new Size(this.settings.IconSize, this.settings.IconSize);
-
-            string folderName = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Selnerel", "ACE", "Images");
-            if (Directory.Exists(folderName)) {
-                foreach (FileInfo info in new DirectoryInfo(folderName).GetFiles()) {
-                    // The extension is compared without case, as Windows matches "*.ico".
-                    if (!info.Extension.Equals(".ico", StringComparison.OrdinalIgnoreCase)) {
-                        continue;
-                    }
-
-                    // The bitmap copy releases the file, so the Template Editor can overwrite it.
-                    using (Image imgInFile = Image.FromFile(info.FullName)) {
-                        this.imageList.Images.Add(info.Name.ToUpper(), new Bitmap(imgInFile));
-                    }
-                }
-            }
+            AceApplicationSettings.LoadImages(this.imageList, new Size(this.settings.IconSize, this.settings.IconSize));
         }
 
         #region children

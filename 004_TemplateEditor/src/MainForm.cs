@@ -745,38 +745,7 @@ namespace TemplateEditor
 
         private bool LoadImages()
         {
-            bool success = false;
-            // The icon folder is fixed under LocalApplicationData and does not follow
-            // LocalStorageLocation. ImportIconFiles extracts to the same path, so the two must
-            // change together.
-            string folderName = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Selnerel", "ACE", "Images");
-            if (Directory.Exists(folderName))
-            {
-                DirectoryInfo dir = new DirectoryInfo(folderName);
-                FileInfo[] files = Array.FindAll(dir.GetFiles(), file => file.Extension.Equals(".ico", StringComparison.OrdinalIgnoreCase));
-                // The list is cleared before reloading so a re-import does not collide with
-                // existing keys.
-                imageList.Images.Clear();
-                foreach (FileInfo info in files)
-                {
-                    // Image.FromFile keeps the file locked until the image is disposed. Copying
-                    // into a new Bitmap and disposing the original releases the .ico, so a later
-                    // icon import can overwrite it.
-                    Image imgInFile = Image.FromFile(info.FullName);
-                    Image image = new Bitmap(imgInFile);
-                    // Keys are the upper-cased file name with its extension, for example
-                    // "PUMP.ICO". GetIconIndex upper-cases its argument to match, so icon names in
-                    // the template compare case-insensitively.
-                    imageList.Images.Add(info.Name.ToUpper(), image);
-                    imgInFile.Dispose();
-                }
-                imageList.ImageSize = new Size(32, 32);
-                if (imageList.Images.Count > 0)
-                {
-                    success = true;
-                }
-            }
-            return success;
+            return AceApplicationSettings.LoadImages(imageList, new Size(32, 32));
         }
 
         private int GetIconIndex(string iconName, bool enabled)
