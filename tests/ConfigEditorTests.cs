@@ -597,5 +597,26 @@ namespace ACE.Tests
             Assert.Equal(42, child.tvw.ItemHeight);
             Assert.True(child.AllowSoftError);
         }
+
+        [Fact]
+        public void DownloadXmlFromDeviceBringsTheChangedFilesBack()
+        {
+            DeviceStandIns.EnsureDevice();
+            ConfigForm child = OpenPlant(1);
+            File.WriteAllText(DeviceStandIns.OnDevice("Plant.xml"), "<Configuration changed=\"1\" />");
+            File.WriteAllText(DeviceStandIns.OnDevice("Default.xml"), "<Template changed=\"1\" />");
+            string status = null;
+
+            ToolStripMenuItem item = Get<ToolStripMenuItem>(child, "downloadXMLFromDeviceToolStripMenuItem");
+            Assert.True(item.Available);
+            using (new ConfigEditorDialogs(form => status = DeviceStandIns.Drive(form, DeviceStandIns.Host, DeviceStandIns.Port, DeviceStandIns.User, DeviceStandIns.Password, "UploadButton")))
+            {
+                item.PerformClick();
+            }
+
+            Assert.Equal("Downloaded Plant.xml and Default.xml", status);
+            Assert.Equal("<Configuration changed=\"1\" />", File.ReadAllText(child.localConfigurationPath));
+            Assert.Equal("<Template changed=\"1\" />", File.ReadAllText(child.localTemplatePath));
+        }
     }
 }

@@ -218,10 +218,8 @@ namespace ACE.Tests
         /// With the template missing on the device nothing is written locally, not even the
         /// configuration that was there.
         /// </summary>
-        [Theory]
-        [InlineData(true)]
-        [InlineData(false)]
-        public void DownloadXmlBringsChangedFilesBack(bool templateOnDevice)
+        [Fact]
+        public void DownloadXmlWithoutTheTemplateOnTheDeviceKeepsTheLocalFiles()
         {
             string folder = TestEnvironment.NewFolder();
             string name = Guid.NewGuid().ToString("N");
@@ -229,10 +227,6 @@ namespace ACE.Tests
             string templateFile = DeviceStandIns.CopyDefaultTemplate(folder, name + "-template.xml");
             byte[] localXml = File.ReadAllBytes(xmlFile);
             File.WriteAllText(DeviceStandIns.OnDevice(name + ".xml"), "<Configuration changed=\"1\" />");
-            if (templateOnDevice)
-            {
-                File.WriteAllText(DeviceStandIns.OnDevice(name + "-template.xml"), "<Template changed=\"1\" />");
-            }
 
             string status;
             using (DownloadXMLDialog dialog = new DownloadXMLDialog(DeviceStandIns.Credentials(), new AceCfgCredentials("FTP"), new AceCfgCredentials("TTERM"),
@@ -241,17 +235,8 @@ namespace ACE.Tests
                 status = DeviceStandIns.Drive(dialog, DeviceStandIns.Host, DeviceStandIns.Port, DeviceStandIns.User, DeviceStandIns.Password, "UploadButton");
             }
 
-            if (templateOnDevice)
-            {
-                Assert.Equal("Downloaded " + name + ".xml and " + name + "-template.xml", status);
-                Assert.Equal("<Configuration changed=\"1\" />", File.ReadAllText(xmlFile));
-                Assert.Equal("<Template changed=\"1\" />", File.ReadAllText(templateFile));
-            }
-            else
-            {
-                Assert.StartsWith("Download failed: ", status);
-                Assert.Equal(localXml, File.ReadAllBytes(xmlFile));
-            }
+            Assert.StartsWith("Download failed: ", status);
+            Assert.Equal(localXml, File.ReadAllBytes(xmlFile));
         }
     }
 

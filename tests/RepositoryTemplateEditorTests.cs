@@ -89,6 +89,7 @@ namespace ACE.Tests
                 Assert.Equal("carol", Field<string>(form, "repositoryUserAccount"));
                 Assert.Equal("Editor", server.Client.GetRepositoryUserDetails("carol").Description);
                 Assert.Equal(new[] { "localhost", "carol" }, new[] { new TemplateSettings().RepositoryAddress, new TemplateSettings().RepositoryUserName });
+                Assert.True(Field<ToolStripMenuItem>(form, "repositoryToolStripMenuItem").Available);
                 Click(form, "repositoryToolStripMenuItem_DropDownOpening");
                 Assert.Equal("Work Offline", Field<ToolStripMenuItem>(form, "repositoryMenuItem").Text);
             });

@@ -475,7 +475,6 @@ namespace ConfigEditor {
             this.downloadXMLFromDeviceToolStripMenuItem.Name = "downloadXMLFromDeviceToolStripMenuItem";
             this.downloadXMLFromDeviceToolStripMenuItem.Size = new System.Drawing.Size(231, 22);
             this.downloadXMLFromDeviceToolStripMenuItem.Text = "Download XML from Device...";
-            this.downloadXMLFromDeviceToolStripMenuItem.Visible = false;
             this.downloadXMLFromDeviceToolStripMenuItem.Click += new System.EventHandler(this.downloadXMLFromDeviceToolStripMenuItem_Click);
             // 
             // toolsToolStripMenuItem

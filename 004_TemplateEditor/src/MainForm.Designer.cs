@@ -169,7 +169,6 @@ namespace TemplateEditor
             this.repositoryToolStripMenuItem.Name = "repositoryToolStripMenuItem";
             this.repositoryToolStripMenuItem.Size = new System.Drawing.Size(75, 20);
             this.repositoryToolStripMenuItem.Text = "&Repository";
-            this.repositoryToolStripMenuItem.Visible = false;
             this.repositoryToolStripMenuItem.DropDownOpening += new System.EventHandler(this.repositoryToolStripMenuItem_DropDownOpening);
             // 
             // toolStripSeparator2
