@@ -117,6 +117,7 @@ namespace ACE.Tests
             AceConfiguration configuration = Build(EvvoNiaTemplateTests.LoadDefault());
             AceCfgProperties p = configuration.Properties;
             p.Version = 5;
+            p.CompileForHCP2 = false;
             p.ScpCredentials = new AceCfgCredentials("localhost", "ace", "SCP", "22") { HomeDirectory = "/home/ace", UploadOnlyUffFile = true };
             p.protocols.AddRange(new[] { "SCP", "FTP" });
             AceCfgNode chan3 = configuration.FindNode("Chan3");
@@ -138,6 +139,7 @@ namespace ACE.Tests
             Assert.Equal(new object[] { "localhost", "ace", "22", "/home/ace", true }, new object[] { r.ScpCredentials.Hostname, r.ScpCredentials.UserName, r.ScpCredentials.Port, r.ScpCredentials.HomeDirectory, r.ScpCredentials.UploadOnlyUffFile });
             Assert.Equal(string.Empty, r.FtpCredentials.Hostname);
             Assert.Equal(new[] { "FTP", "SCP" }, r.protocols);
+            Assert.Equal(new[] { true, true, false }, new[] { r.CompileToUFF, r.CompileForHCPNT, r.CompileForHCP2 });
 
             Assert.Equal(new[] { "Chan1", "Chan3" }, reloaded.Nodes.Children.Select(c => c.Name));
             AceCfgNode node = reloaded.FindNode("Chan3");

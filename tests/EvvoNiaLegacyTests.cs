@@ -158,7 +158,8 @@ Value=0
             AceTemplate template = new LegacyTemplateParser(WriteLegacyFolder()).Parse("PUMP.TDF");
 
             Assert.Equal(new object[] { "Pump", "Pump station", "PUMP.UFF", true }, new object[] { template.Name, template.DefaultProperties.Description, template.DefaultProperties.UffFileName, template.DefaultProperties.CompileToUFF });
-            AceNodeType station = template.Nodes;
+            AceNodeType station = template.FindNodeOfType(template.RootNodeType);
+            Assert.Equal(new[] { "PORT", "VALVE" }, station.Children);
             Assert.Equal(new object[] { "STATION", "ROOT", "STATION.ICO", "STATION.DAT", false }, new object[] { station.TypeName, station.Parent, station.IconFileName, station.CompiledFileSpec, station.Enabled });
             Assert.Equal(new[] { "Name", "Mode" }, station.Fields.Select(f => f.Name));
             Assert.Equal(new object[] { AceFieldTypes.STRING, 1, 17, "ST", "Station name" }, new object[] { station.Fields[0].DataType, station.Fields[0].MinChars, station.Fields[0].MaxChars, station.Fields[0].DefaultValue, station.Fields[0].HelpText });
@@ -171,6 +172,13 @@ Value=0
             Assert.Equal(new[] { "Point", "Tag" }, port.Fields[1].TableDefinition.Select(f => f.Name));
             Assert.Equal(100, port.Fields[1].TableDefinition[0].MaxValue);
             Assert.Null(template.FindNodeOfType("VALVE"));
+
+            string xml = Path.Combine(TestEnvironment.NewFolder(), "PUMP.xml");
+            template.SaveToXml(xml);
+            AceTemplate reloaded = new AceTemplate();
+            reloaded.ParseFromXml(xml);
+            Assert.Equal(new[] { "PORT", "VALVE" }, reloaded.FindNodeOfType(reloaded.RootNodeType).Children);
+            Assert.Equal("STATION", reloaded.CreateRootChildInstance().ObjectType);
         }
 
         [Fact]
@@ -198,7 +206,7 @@ Value=0
 
             AceNodeType port = parser.ParseObjectFromOdf("PORT.ODF");
 
-            Assert.Equal(new object[] { "PORT", string.Empty, "PORT##.DAT", 1 }, new object[] { port.TypeName, port.Parent, port.CompiledFileSpec, port.MinimumInstance });
+            Assert.Equal(new object[] { "PORT", string.Empty, "PORT##.DAT", 1, 4 }, new object[] { port.TypeName, port.Parent, port.CompiledFileSpec, port.MinimumInstance, port.MaximumInstance });
             Assert.Equal(new[] { "Speeds", "Points", "Extra" }, port.Fields.Select(f => f.Name));
             Assert.Equal(new[] { "1", "2" }, port.FindFieldOfType("Speeds").TableDefinition.Select(f => f.DefaultValue));
             Assert.Equal(new[] { "Point", "Tag" }, port.FindFieldOfType("Points").TableDefinition.Select(f => f.Name));

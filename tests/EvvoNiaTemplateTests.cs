@@ -27,6 +27,7 @@ namespace ACE.Tests
             template.DefaultProperties.mismatchedProperties.Add("Channel", new[] { new System.Collections.Generic.KeyValuePair<string, string>("Name", "Label") }.ToList());
             template.FindNodeOfType("Channel").FindFieldOfType("Label").OptionsNodeRef = "LABELS.DAT";
             template.FindNodeOfType("Channel").FindFieldOfType("Label").HasOptions = true;
+            template.DefaultProperties.CompileForHCPNT = false;
             string path = Path.Combine(TestEnvironment.NewFolder(), "Default.xml");
             template.SaveToXml(path);
 
@@ -35,6 +36,7 @@ namespace ACE.Tests
 
             Assert.Equal(new object[] { "Default", 1, "System" }, new object[] { reloaded.Name, reloaded.Version, reloaded.RootNodeType });
             Assert.Equal("DEFAULT.UFF", reloaded.DefaultProperties.UffFileName);
+            Assert.Equal(new[] { true, false, true }, new[] { reloaded.DefaultProperties.CompileToUFF, reloaded.DefaultProperties.CompileForHCPNT, reloaded.DefaultProperties.CompileForHCP2 });
             Assert.Equal("Default ACE template", reloaded.DefaultProperties.Description);
             Assert.Equal("System", reloaded.DefaultProperties.mismatches["OldSystem"]);
             Assert.Equal("Label", reloaded.DefaultProperties.mismatchedProperties["Channel"].Single(p => p.Key == "Name").Value);
@@ -102,6 +104,7 @@ namespace ACE.Tests
         [InlineData("SINT8", -10, 10, 0, 0, "-11", false, false, true, "-10")]
         [InlineData("SINT16", -10, 10, 0, 0, "40000", false, true, false, "DEF")]
         [InlineData("SINT32", -10, 10, 0, 0, "-5", true, false, false, "-5")]
+        [InlineData("UINT32", 0, 0, 0, 0, "3000000000", true, false, false, "3000000000")]
         [InlineData("STRING", 0, 0, 4, 9, "ab", false, false, true, "ab**")]
         [InlineData("STRING", 0, 0, 4, 9, "abcdefgh", true, false, false, "abcdefgh")]
         [InlineData("STRING", 0, 0, 4, 9, "abcdefghi", false, true, false, "abcdefgh")]

@@ -53,7 +53,8 @@ namespace EvvoNia {
             // we use string.Empty in place of null strings so that we can always safely call .Length, .Trim(), etc...
             BaseTemplateName = string.Empty;
             // All three compile flags start true and both timestamps start at construction time.
-            // The XML constructor overrides only what the file holds.
+            // The XML constructor takes the compile flags from the file and overrides only what
+            // else it holds.
             Name = string.Empty;
             Version = 0;
             Description = string.Empty;
@@ -72,6 +73,8 @@ namespace EvvoNia {
         }
 
         public AceCfgProperties(XmlNode parent) : this() {
+            // Each compile flag is on only when its element is present.
+            CompileToUFF = CompileForHCPNT = CompileForHCP2 = false;
             // Element names are matched case-sensitively, and unknown elements are ignored.
             foreach (XmlNode propNode in parent.ChildNodes) {
                 switch (propNode.Name) {

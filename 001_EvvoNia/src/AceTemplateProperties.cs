@@ -34,6 +34,7 @@ namespace EvvoNia
         /// </summary>
         public AceTemplateProperties(XmlNode parent) : this()
         {
+            CompileToUFF = CompileForHCPNT = CompileForHCP2 = false;
             if (parent.HasChildNodes)
             {
                 foreach (XmlNode node in parent.ChildNodes)
@@ -46,9 +47,7 @@ namespace EvvoNia
                         case "UFFName":
                             UffFileName = node.InnerText;
                             break;
-                        // The three compile flags are only ever set here, never cleared, and the
-                        // defaults are already true, so all three are true after loading whatever
-                        // the XML holds.
+                        // Each compile flag is on only when its element is present.
                         case "UFF":
                             CompileToUFF = true;
                             break;

@@ -383,12 +383,9 @@ namespace EvvoNia
                 else
                 {
                     // Data type is good, now just make sure it's not out of min/max range
-                    int value = 0;
+                    long value = 0;
 
-                    // The range check parses as Int32, so a UINT32 value above Int32.MaxValue
-                    // passes the type check but lands here with "Cannot parse value as an integer"
-                    // and no error flag set.
-                    if ( Int32.TryParse( newValue, out value ) )
+                    if ( Int64.TryParse( newValue, out value ) )
                     {
                         // A range of exactly 0..0 turns range checking off, since MinValue and
                         // MaxValue both at zero is read as no limits given.

@@ -103,14 +103,8 @@ namespace EvvoNia
                 {
                     tempReferencedFile.MinimumInstance = instanceCount;
                 }
-                // A positive MaxInstance is stored one lower here, e.g. 4 becomes 3; zero and
-                // negative values stay as read.
                 if (int.TryParse(newObject.GetSetting("Object", "MaxInstance"), out instanceCount))
                 {
-                    if (instanceCount > 0)
-                    {
-                        instanceCount--;
-                    }
                     tempReferencedFile.MaximumInstance = instanceCount;
                 }
                 for (paramIndex = 0; paramIndex < 10000; paramIndex++)
@@ -217,8 +211,6 @@ namespace EvvoNia
                     {
                         newObjectType.MinimumInstance = instanceCount;
                     }
-                    // MaxInstance is stored as read here, without the decrement ParseObjectFromOdf
-                    // applies.
                     if (int.TryParse(newObject.GetSetting("Object", "MaxInstance"), out instanceCount))
                     {
                         newObjectType.MaximumInstance = instanceCount;

@@ -139,11 +139,13 @@ namespace EvvoNia
                     }
                 }
 
-                // add root node to tree
+                // add node to tree; the first one is the root
                 if (template.Nodes == null)
+                {
                     template.Nodes = node;
-                else
-                    template.AddChildToTree(node);
+                    template.RootNodeType = nodeName;
+                }
+                template.AddChildToTree(node);
 
                 // Look for children
                 if (template.Nodes != null)
@@ -158,6 +160,7 @@ namespace EvvoNia
                         if (string.IsNullOrEmpty(obj))
                             break;
 
+                        node.Children.Add(obj.Split('.')[0]);
                         success=ParseObject(obj, nodeName);
                     }
                 }
