@@ -264,16 +264,18 @@ namespace ACE.Tests
         }
 
         [Fact]
-        public void ImportIconLibrary_ExtractsTheArchiveIntoTheImages()
+        public void ImportIconLibrary_ExtractsTheArchiveAndTheTreeTakesItsIcons()
         {
-            using (MainForm form = NewForm())
+            using (MainForm form = FormWithDefault())
             {
+                Template(form).FindNodeOfType("Channel").IconFileName = "VALVE.ICO";
                 using (new TemplateEditorModals(PickFile(IconZip()), Press(DialogResult.OK)))
                 {
                     Call(form, "iconLibraryMenuItem_Click", null, EventArgs.Empty);
                 }
                 Assert.True(File.Exists(Path.Combine(ImagesFolder, "VALVE.ICO")));
-                Assert.True(Get<ImageList>(form, "imageList").Images.ContainsKey("VALVE.ICO"));
+                ImageList images = Get<ImageList>(form, "imageList");
+                Assert.Equal(new[] { images.Images.IndexOfKey("GENERIC.ICO"), images.Images.IndexOfKey("VALVE.ICO") }, new[] { Node(form, "System").ImageIndex, Node(form, "System/Channel").ImageIndex });
             }
         }
 

@@ -745,7 +745,24 @@ namespace TemplateEditor
 
         private bool LoadImages()
         {
-            return AceApplicationSettings.LoadImages(imageList, new Size(32, 32));
+            bool loaded = AceApplicationSettings.LoadImages(imageList, new Size(32, 32));
+            // The list is refilled in the folder's order, so the open tree's nodes take their
+            // types' icons afresh.
+            SetTreeIcons(tvw.Nodes);
+            return loaded;
+        }
+
+        private void SetTreeIcons(TreeNodeCollection treeNodes)
+        {
+            foreach (TreeNode treeNode in treeNodes)
+            {
+                AceNodeType node = template.FindNodeOfType(treeNode.Text);
+                if (node != null)
+                {
+                    treeNode.ImageIndex = treeNode.SelectedImageIndex = GetIconIndex(node.IconFileName, node.Enabled);
+                }
+                SetTreeIcons(treeNode.Nodes);
+            }
         }
 
         private int GetIconIndex(string iconName, bool enabled)
