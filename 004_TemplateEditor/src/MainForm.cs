@@ -749,6 +749,7 @@ namespace TemplateEditor
             // The list is refilled in the folder's order, so the open tree's nodes take their
             // types' icons afresh.
             SetTreeIcons(tvw.Nodes);
+            tvw.Invalidate();
             return loaded;
         }
 
