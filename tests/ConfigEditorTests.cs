@@ -269,6 +269,12 @@ namespace ACE.Tests
                 Assert.Contains("Minimum Instance: 1", help);
                 Assert.Contains("Maximum Instance: 16", help);
             }
+
+            // No space from index 45 to 95: the first break lies past the second search start.
+            child.template.FindNodeOfType("Channel").HelpText = "Help " + new string('x', 100) + " end of the help";
+            Handler(child, "buttonObjectHelp_MouseHover");
+            string tip = Get<ToolTip>(child, "toolTipHelp").GetToolTip(Get<Button>(child, "buttonObjectHelp"));
+            Assert.Equal("Help " + new string('x', 100) + "\rend\rof the help", tip);
         }
 
         private static Button TableButton(ConfigForm child)
@@ -320,6 +326,76 @@ namespace ACE.Tests
             Assert.Equal("Edit Table (2)", TableButton(child).Text);
             Assert.Equal("Plant*", child.Text);
             Assert.Contains("Modified Points (Channel1)", child.changeLog);
+        }
+
+        [Theory]
+        [InlineData("Point,Name\n7,P7", "Column names of import file do not match columns of table.")]
+        [InlineData("Point,Tag\n7,P7\n8", "A line of the import file has fewer fields than the table has columns.")]
+        public void ImportingAnUnfitCsvKeepsTheTable(string csv, string message)
+        {
+            ConfigForm child = OpenPlant(1);
+            Select(child, "Channel1");
+            string import = Path.Combine(TestEnvironment.NewFolder(), "import.csv");
+            File.WriteAllText(import, csv);
+            string[] kept = null;
+
+            Action<Form> edit = form =>
+            {
+                DataGridView grid = Get<DataGridView>(form, "DataGrid");
+                Get<Button>(form, "AppendButton").PerformClick();
+                grid.Rows[0].Cells[1].Value = "A";
+                Get<Button>(form, "buttonImport").PerformClick();
+                kept = grid.Rows.Cast<DataGridViewRow>().Select(r => Convert.ToString(r.Cells[1].Value)).ToArray();
+                Get<Button>(form, "OkButton").PerformClick();
+            };
+            using (ConfigEditorDialogs dialogs = new ConfigEditorDialogs(edit, ChooseFile(import), Press("OK")))
+            {
+                TableButton(child).PerformClick();
+                Assert.EndsWith(message, dialogs.Shown.Last());
+            }
+
+            Assert.Equal(new[] { "A" }, kept);
+        }
+
+        [Fact]
+        public void ExportAndCopyATableWithAnEmptyCell()
+        {
+            ConfigForm child = OpenPlant(1);
+            AceCfgObjectField points = Node(child, "Channel1").FindField("Points");
+            points.TableColumns[0].Values.AddRange(new[] { "1", "2" });
+            points.TableColumns[1].Values.Add("A");
+            Select(child, "Channel1");
+            string export = Path.Combine(TestEnvironment.NewFolder(), "export.csv");
+
+            Action<Form> edit = form =>
+            {
+                Get<ToolStripMenuItem>(form, "copyTableMenuItem").PerformClick();
+                Get<Button>(form, "ExportButton").PerformClick();
+                Get<Button>(form, "OkButton").PerformClick();
+            };
+            using (new ConfigEditorDialogs(edit, ChooseFile(export)))
+            {
+                TableButton(child).PerformClick();
+            }
+
+            Assert.Equal(new[] { "Point,Tag", "1,A", "2," }, File.ReadAllLines(export));
+        }
+
+        [Fact]
+        public void ATableWithoutColumnsTakesThemFromTheTemplate()
+        {
+            ConfigForm child = OpenPlant(1);
+            AceCfgObjectField points = Node(child, "Channel1").FindField("Points");
+            points.TableColumns.Clear();
+            Select(child, "Channel1");
+
+            using (ConfigEditorDialogs dialogs = new ConfigEditorDialogs(Press("OK"), Press("OK"), form => Get<Button>(form, "OkButton").PerformClick()))
+            {
+                TableButton(child).PerformClick();
+                Assert.Contains("Added column Tag from template.", dialogs.Shown[1]);
+            }
+
+            Assert.Equal(new[] { "Point", "Tag" }, points.TableColumns.Select(c => c.Name));
         }
 
         [Fact]
@@ -500,6 +576,25 @@ namespace ACE.Tests
 
             Assert.Equal(staysOpen, main.Visible);
             Assert.Equal(staysOpen, main.MdiChildren.Contains(child));
+        }
+
+        [Fact]
+        public void AFailedSaveKeepsTheWindowOpen()
+        {
+            ConfigForm child = OpenPlant(1);
+            Select(child, "System");
+            Get<TextBox>(child, "TextBoxDescription").Text = "changed";
+            File.Delete(child.localConfigurationPath);
+            Directory.CreateDirectory(child.localConfigurationPath);
+
+            using (ConfigEditorDialogs dialogs = new ConfigEditorDialogs(Press("Yes"), Press("OK")))
+            {
+                Handler(child, "closeItem_Click");
+                Application.DoEvents();
+                Assert.StartsWith("ACE - Failed to save", dialogs.Shown.Last());
+            }
+
+            Assert.Contains(child, main.MdiChildren);
         }
 
         [Fact]

@@ -260,6 +260,18 @@ namespace ACE.Tests
         /// </summary>
         private static string[] Connect(bool secureCopy, string serialPort)
         {
+            Click(secureCopy, serialPort);
+            Stopwatch watch = Stopwatch.StartNew();
+            while (!File.Exists(Log) && watch.ElapsedMilliseconds < 30000)
+            {
+                Thread.Sleep(100);
+            }
+            Assert.True(File.Exists(Log), "the Tera Term stand-in wrote no log");
+            return File.ReadAllLines(Log);
+        }
+
+        private static void Click(bool secureCopy, string serialPort)
+        {
             ApplicationSettings settings = new ApplicationSettings();
             settings.SecureCopy = secureCopy;
             AceCfgCredentials tterm = new AceCfgCredentials("TTERM");
@@ -276,13 +288,6 @@ namespace ACE.Tests
                 DeviceStandIns.Find<Button>(dialog, "ConnectButton").PerformClick();
                 dialog.Close();
             }
-            Stopwatch watch = Stopwatch.StartNew();
-            while (!File.Exists(Log) && watch.ElapsedMilliseconds < 30000)
-            {
-                Thread.Sleep(100);
-            }
-            Assert.True(File.Exists(Log), "the Tera Term stand-in wrote no log");
-            return File.ReadAllLines(Log);
         }
 
         [Fact]
@@ -292,6 +297,30 @@ namespace ACE.Tests
 
             Assert.Contains("Argument: /M=" + Macro, log);
             Assert.Contains("connect '127.0.0.1:2222 /ssh /user=acedevice /auth=password /passwd=acedevice'", log);
+            // The macro holds the password and goes once the terminal has exited.
+            Stopwatch watch = Stopwatch.StartNew();
+            while (File.Exists(Macro) && watch.ElapsedMilliseconds < 30000)
+            {
+                Thread.Sleep(100);
+            }
+            Assert.False(File.Exists(Macro));
+        }
+
+        [Theory]
+        [InlineData("", "Select a serial port.")]
+        [InlineData("COM3", "The terminal could not be started")]
+        public void ConnectWithoutAPortOrATerminalSaysWhy(string serialPort, string message)
+        {
+            if (serialPort.Length > 0)
+            {
+                File.Delete(Path.Combine(AceFolder, "teraterm", "ttermpro.exe"));
+            }
+            using (ConfigEditorDialogs dialogs = new ConfigEditorDialogs())
+            {
+                Click(false, serialPort);
+                Assert.Contains(message, dialogs.Shown.Single());
+            }
+            Assert.False(File.Exists(Macro));
         }
 
         [Fact]

@@ -171,5 +171,20 @@ namespace ACE.Tests
             Assert.Equal(2, field.TableColumns.Count);
             Assert.Equal(new[] { point, tag }, field.TableColumns.Select(c => c.Values.Single()));
         }
+
+        [Fact]
+        public void ATableSavedWithoutColumnsIsSavedAgainAfterParse()
+        {
+            AceConfiguration configuration = Build(EvvoNiaTemplateTests.LoadDefault());
+            configuration.FindNode("Chan3").FindField("Points").TableColumns.Clear();
+            string path = Path.Combine(TestEnvironment.NewFolder(), "Plant.xml");
+            configuration.SaveToXml(path);
+            AceConfiguration reloaded = new AceConfiguration();
+            reloaded.ParseFromXml(path);
+
+            reloaded.SaveToXml(path);
+
+            Assert.Empty(reloaded.FindNode("Chan3").FindField("Points").TableColumns);
+        }
     }
 }

@@ -58,6 +58,22 @@ namespace ACE.Tests
             Assert.Equal(new object[] { AceFieldTypes.STRING, 9, "TAG" }, new object[] { points.TableDefinition[1].DataType, points.TableDefinition[1].MaxChars, points.TableDefinition[1].DefaultValue });
         }
 
+        [Fact]
+        public void CommentsInTheNodesAndFieldsAreSkipped()
+        {
+            string path = Path.Combine(TestEnvironment.NewFolder(), "Commented.xml");
+            File.WriteAllText(path, File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Default", "Default.xml"))
+                .Replace("<Nodes>", "<Nodes><!-- types -->").Replace("<Fields>", "<Fields><!-- fields -->").Replace("<Children>", "<Children><!-- children -->"));
+
+            AceTemplate template = new AceTemplate();
+            template.ParseFromXml(path);
+
+            Assert.Equal(2, template.NodeList.Count);
+            Assert.Equal(new[] { "Channel" }, template.FindNodeOfType("System").Children);
+            Assert.Equal(3, template.FindNodeOfType("Channel").Fields.Count);
+            Assert.Equal(new[] { "Point", "Tag" }, template.FindNodeOfType("Channel").FindFieldOfType("Points").TableDefinition.Select(f => f.Name));
+        }
+
         [Theory]
         [InlineData("CHAN##.DAT", "0", 3, "CHAN03.DAT")]
         [InlineData("CHAN##.DAT", "0", 123, "CHAN23.DAT")]

@@ -134,6 +134,7 @@ namespace ACE.Tests
         [InlineData("STRING", 6, -1, "ABC", "414243000000")]
         [InlineData("STRING", 2, -1, "ABC", "4142")]
         [InlineData("STRING", 2, 4, "ABC", "41424300")]
+        [InlineData("STRING", -1, -1, "ABC", "414243")]
         [InlineData("COMMENT", -1, -1, "x", "")]
         public void FieldCompilesToItsBinaryForm(string type, int width, int definitionMaxChars, string value, string expected)
         {

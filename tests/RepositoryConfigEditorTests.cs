@@ -158,6 +158,28 @@ namespace ACE.Tests
         }
 
         [Fact]
+        public void ChangingTheTemplateKeepsTheFileInTheRepository()
+        {
+            PutConfiguration("CeRetemplate", true, "alice");
+            Run(() =>
+            {
+                Open("CeRetemplate");
+                string other = Path.Combine(data, "TMP", "CeOther.xml");
+                File.Copy(Path.Combine(data, "TMP", "CeTemplate.xml"), other, true);
+
+                Drive(() => Click(form, "filePropertiesItem_Click"), dialog =>
+                {
+                    Field<TextBox>(Assert.IsType<ConfigPropertiesDialog>(dialog), "textBoxTemplate").Text = other;
+                    Field<Button>(dialog, "buttonOK").PerformClick();
+                }, Answer(DialogResult.OK, "Changing the template"));
+
+                Assert.Contains("<BaseTemplate>CeOther</BaseTemplate>", System.Text.Encoding.UTF8.GetString(server.Get(CFG, "CeRetemplate")));
+                Assert.Equal("CeRetemplate", form.Text);
+                Assert.Equal("011011", Menus(form, "saveItem"));
+            });
+        }
+
+        [Fact]
         public void OpenDownloadsTheConfigurationAndItsTemplate()
         {
             PutConfiguration("CeOpen");

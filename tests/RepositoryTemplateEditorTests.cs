@@ -134,6 +134,23 @@ namespace ACE.Tests
         }
 
         [Fact]
+        public void OpenThatFailsToDownloadKeepsTheOpenTemplate()
+        {
+            Run(() =>
+            {
+                server.Put(TMP, "TeKept", RepositoryServerFixture.Template("TeKept"), "bob");
+                server.Put(TMP, "TeUnwritable", RepositoryServerFixture.Template("TeUnwritable"), "bob");
+                OpenOnline("TeKept");
+                Directory.CreateDirectory(Path.Combine(Field<string>(form, "AceDataFolder"), "TMP", "TeUnwritable.xml"));
+
+                Drive(() => Click(form, "openMenuItem_Click"), Select("TeUnwritable"), Answer(DialogResult.OK, "Failed to open the file"));
+
+                Assert.Equal("TeKept", Field<RepositoryFileInfo>(form, "fileInfo").FileName);
+                Assert.Equal("ACE Template Editor - TeKept - READ-ONLY", form.Text);
+            });
+        }
+
+        [Fact]
         public void CheckOutMakesANewVersionForTheUser()
         {
             Run(() =>

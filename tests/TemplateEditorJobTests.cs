@@ -84,6 +84,42 @@ namespace ACE.Tests
         }
 
         [Fact]
+        public void Open_AFileThatCannotBeReadKeepsTheOpenTemplate()
+        {
+            using (MainForm form = FormWithDefault())
+            {
+                AceTemplate before = Template(form);
+                string file = Path.Combine(Get<string>(form, "AceDataFolder"), "TMP", "Broken.xml");
+                File.WriteAllText(file, File.ReadAllText(DefaultTemplate).Replace("</Template>", ""));
+                using (new TemplateEditorModals(PickFile(file), Press(DialogResult.OK)))
+                {
+                    Call(form, "openMenuItem_Click", null, EventArgs.Empty);
+                }
+                Assert.Same(before, Template(form));
+                Assert.Equal("Default", Get<RepositoryFileInfo>(form, "fileInfo").FileName);
+            }
+        }
+
+        [Fact]
+        public void Close_AFailedSaveKeepsTheFormOpen()
+        {
+            using (MainForm form = FormWithDefault())
+            {
+                string folder = Path.Combine(TestEnvironment.NewFolder(), "Site.xml");
+                Directory.CreateDirectory(folder);
+                Set(form, "localFilePath", folder);
+                Set(form, "IsFileModified", true);
+                using (new TemplateEditorModals(Press(DialogResult.Yes), Press(DialogResult.OK)))
+                {
+                    form.Close();
+                }
+                Assert.False(form.IsDisposed);
+                Assert.True(Get<bool>(form, "IsFileModified"));
+                Set(form, "IsFileModified", false);
+            }
+        }
+
+        [Fact]
         public void SaveAsThenSave_WritesTheTemplateUnderTheNewName()
         {
             using (MainForm form = FormWithDefault())
@@ -118,6 +154,25 @@ namespace ACE.Tests
                 AceFieldDefinition points = Template(form).FindNodeOfType("Channel").FindFieldOfType("Points");
                 Assert.Equal(2, points.TableDefinition.Count);
                 Assert.Equal("Automatic", Template(form).FindNodeOfType("System").FindFieldOfType("Mode").Options["2"]);
+            }
+        }
+
+        [Fact]
+        public void OpenDefaultTemplate_AsksToSaveUnsavedEdits()
+        {
+            using (MainForm form = FormWithDefault())
+            {
+                Set(form, "IsFileModified", true);
+                using (new TemplateEditorModals(dialog =>
+                {
+                    Assert.EndsWith("MessageBoxForm", dialog.GetType().Name);
+                    dialog.DialogResult = DialogResult.Cancel;
+                }))
+                {
+                    Call(form, "installDefaultMenuItem_Click", null, EventArgs.Empty);
+                }
+                Assert.True(Get<bool>(form, "IsFileModified"));
+                Set(form, "IsFileModified", false);
             }
         }
 

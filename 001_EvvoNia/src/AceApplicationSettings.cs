@@ -58,13 +58,18 @@ namespace EvvoNia {
                     else {
                         // set the default location for this setting, the user's
                         // Personal directory (AKA "Documents")
-                        Registry.CurrentUser.CreateSubKey(registryPath).SetValue("workingLocation", Environment.GetFolderPath(Environment.SpecialFolder.Personal));
+                        using (RegistryKey newKey = Registry.CurrentUser.CreateSubKey(registryPath)) {
+                            newKey.SetValue("workingLocation", Environment.GetFolderPath(Environment.SpecialFolder.Personal));
+                        }
                     }
+                    key.Close();
                 }
                 else {
                     // the registry key doesn't exist, so set the default location
                     // for this setting, the user's Personal directory (AKA "Documents")
-                    Registry.CurrentUser.CreateSubKey(registryPath).SetValue("workingLocation", Environment.GetFolderPath(Environment.SpecialFolder.Personal));
+                    using (RegistryKey newKey = Registry.CurrentUser.CreateSubKey(registryPath)) {
+                        newKey.SetValue("workingLocation", Environment.GetFolderPath(Environment.SpecialFolder.Personal));
+                    }
                 }
 
                 // Reached when the registry had no workingLocation. Personal/Selnerel/ACE/FILENAME
@@ -206,7 +211,9 @@ namespace EvvoNia {
             if (name.Equals("LocalStorageLocation")) {
                 // This will save the workingLocatoin in the Registry, which is separate
                 // from the other settings which are saved in the xml config file
-                Registry.CurrentUser.CreateSubKey(registryPath).SetValue("workingLocation", value);
+                using (RegistryKey key = Registry.CurrentUser.CreateSubKey(registryPath)) {
+                    key.SetValue("workingLocation", value);
+                }
             }
 
             XmlNode userSettings = null;
@@ -301,9 +308,12 @@ namespace EvvoNia {
                     // re-read through the original key. The result therefore depends on that key
                     // seeing the new value.
                     if (path == null) {
-                        Microsoft.Win32.Registry.CurrentUser.CreateSubKey(registryPath).SetValue("workingLocation", Environment.GetFolderPath(Environment.SpecialFolder.Personal));
+                        using (RegistryKey newKey = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(registryPath)) {
+                            newKey.SetValue("workingLocation", Environment.GetFolderPath(Environment.SpecialFolder.Personal));
+                        }
                         path = (string)key.GetValue("workingLocation");
                     }
+                    key.Close();
                 }
 
                 setting = path;

@@ -101,7 +101,7 @@ namespace EvvoNia {
 
                         case "Fields":
                             if (child.HasChildNodes) {
-                                foreach (XmlNode field in child.ChildNodes) {
+                                foreach (XmlNode field in child.ChildNodes.OfType<XmlElement>()) {
                                     Fields.Add(new AceCfgObjectField(field));
                                 }
                             }

@@ -560,13 +560,14 @@ namespace EvvoNia {
 
         /// <summary>
         /// Writes a string as exactly len bytes: longer data is cut off and shorter data is padded
-        /// with zero bytes. "ABC" with len 6 writes 41 42 43 00 00 00.
+        /// with zero bytes. "ABC" with len 6 writes 41 42 43 00 00 00. A negative len (no width
+        /// given) writes the data as it is.
         /// </summary>
         private void WriteBytes(byte[] data, int len, BinaryWriter writer) {
             if (data.Length == len) {
                 writer.Write(data);
             }
-            else if (data.Length >= len) {
+            else if (len >= 0 && data.Length >= len) {
                 writer.Write(data, 0, len);
             }
             else {
@@ -585,7 +586,8 @@ namespace EvvoNia {
 
         private void SetDataType(string dataTypeName) {
             // Names are trimmed and matched case-insensitively, so " uint16 " is accepted. Only
-            // the three table types set HasTable, and it is never cleared here.
+            // the three table types set HasTable, and it is never cleared here. A table type gets an
+            // empty column list if it has none yet.
             switch (dataTypeName.Trim().ToUpper()) {
                 case "BOOL8":
                     DataType = AceFieldTypes.BOOL8;
@@ -650,6 +652,9 @@ namespace EvvoNia {
                 default:
                     // An unknown name throws, which aborts the constructor that called it.
                     throw new Exception("Unknown field Data Type");
+            }
+            if (HasTable && TableColumns == null) {
+                TableColumns = new List<AceCfgObjectField>();
             }
         }
     }

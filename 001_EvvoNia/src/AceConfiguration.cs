@@ -197,11 +197,12 @@ namespace EvvoNia {
         }
 
         public void ParseFromXml(string xmlFileName) {
-            FileStream fs = new FileStream(xmlFileName, FileMode.Open, FileAccess.Read, FileShare.Read);
             XmlDocument xml = new XmlDocument();
             // With no resolver, external DTDs and entities are not fetched while loading.
             xml.XmlResolver = null;
-            xml.Load(fs);
+            using (FileStream fs = new FileStream(xmlFileName, FileMode.Open, FileAccess.Read, FileShare.Read)) {
+                xml.Load(fs);
+            }
             if (xml.HasChildNodes) {
                 foreach (XmlNode child1 in xml.ChildNodes) {
                     if (child1.NodeType == XmlNodeType.Element && child1.Name.Equals("Template") && child1.HasChildNodes) {
@@ -229,7 +230,6 @@ namespace EvvoNia {
                 }
             }
             xml = null;
-            fs.Close();
         }
         #endregion
 

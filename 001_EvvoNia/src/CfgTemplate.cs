@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text;
 using System.Windows.Forms;
 using System.Xml;
@@ -250,7 +251,7 @@ namespace EvvoNia
                         // has already set it for these types.
                         if ( this.DataType == AceFieldTypes.TABLE || this.DataType == AceFieldTypes.RAWTABLE || this.DataType == AceFieldTypes.UINT16LIST )
                         {
-                            foreach ( XmlNode fieldNode in childNode.ChildNodes )
+                            foreach ( XmlNode fieldNode in childNode.ChildNodes.OfType<XmlElement>() )
                             {
                                 // look for the fields in the Table definition
 
@@ -261,8 +262,7 @@ namespace EvvoNia
                                     this.TableDefinition = new List<AceFieldDefinition>();
                                 }
 
-                                // Each child element is parsed as a field, including comment and
-                                // whitespace nodes if the document keeps them.
+                                // Each child element is parsed as a field; comments are skipped.
                                 AceFieldDefinition tableField = new AceFieldDefinition( fieldNode );
                                 this.TableDefinition.Add( tableField );
                             }
@@ -862,7 +862,7 @@ namespace EvvoNia
                     }
                     else if ( attNode.Name.Equals( "Fields" ) && attNode.HasChildNodes )
                     {
-                        foreach ( XmlNode field in attNode.ChildNodes )
+                        foreach ( XmlNode field in attNode.ChildNodes.OfType<XmlElement>() )
                         {
                             AceFieldDefinition fieldDefinition = new AceFieldDefinition( field );
                             this.Fields.Add( fieldDefinition );
@@ -870,7 +870,7 @@ namespace EvvoNia
                     }
                     else if ( attNode.Name.Equals( "Children" ) && attNode.HasChildNodes )
                     {
-                        foreach ( XmlNode child in attNode.ChildNodes )
+                        foreach ( XmlNode child in attNode.ChildNodes.OfType<XmlElement>() )
                         {
                             // Children are stored as type names only, taken from each child's
                             // text.
@@ -1117,8 +1117,10 @@ namespace EvvoNia
             XmlDocument xml = new XmlDocument();
             // With no resolver, external entities and DTDs are not fetched while loading.
             xml.XmlResolver = null;
-            FileStream fs = new FileStream( xmlFileName, FileMode.Open, FileAccess.Read, FileShare.Read );
-            xml.Load( fs );
+            using ( FileStream fs = new FileStream( xmlFileName, FileMode.Open, FileAccess.Read, FileShare.Read ) )
+            {
+                xml.Load( fs );
+            }
 
             if ( xml.HasChildNodes && xml.ChildNodes.Count == 2 )            // Skip encoding only line
             {
@@ -1166,12 +1168,11 @@ namespace EvvoNia
                                 case "Nodes" :
                                     if ( templateNode.ChildNodes.Count > 0 )
                                     {
-                                        foreach ( XmlNode childNode in templateNode.ChildNodes )
+                                        foreach ( XmlNode childNode in templateNode.ChildNodes.OfType<XmlElement>() )
                                         {
                                             AceNodeType newChildNode = new AceNodeType( childNode ) ;
                                             // A repeated type name, compared ignoring case, throws
-                                            // on Add. The stream is then never closed, because
-                                            // Close is not in a finally block.
+                                            // on Add.
                                             this.NodeList.Add( newChildNode.TypeName, newChildNode );
                                         }
                                     }
@@ -1183,7 +1184,6 @@ namespace EvvoNia
             }
 
             xml = null;
-            fs.Close();
 
         }
 

@@ -59,8 +59,11 @@ namespace EvvoNia
                 }
                 config.Properties.Description = descBuilder.ToString();
 
-                int uffVersionNumber = 1;
-                int.TryParse(configCfgParser.GetSetting("Configuration", "UFFBuild"), out uffVersionNumber);
+                int uffVersionNumber;
+                if (!int.TryParse(configCfgParser.GetSetting("Configuration", "UFFBuild"), out uffVersionNumber))
+                {
+                    uffVersionNumber = 1;
+                }
                 config.Properties.Version = uffVersionNumber;
 
                 DateTime lastSaved;

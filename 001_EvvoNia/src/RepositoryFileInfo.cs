@@ -193,7 +193,7 @@ namespace EvvoNia
             // Gather other stuff
             if (node.HasChildNodes)
             {
-                foreach (XmlElement child in node.ChildNodes)
+                foreach (XmlElement child in node.ChildNodes.OfType<XmlElement>())
                 {
                     switch (child.Name)
                     {

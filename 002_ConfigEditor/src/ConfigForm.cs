@@ -814,6 +814,7 @@ namespace ConfigEditor {
             }
 
             this.fieldsPanel.Controls.Clear();
+            this.fields.Clear();
             this.fieldsPanel.ResumeLayout();
 
             TreeNode selNode = null;
@@ -1512,14 +1513,15 @@ namespace ConfigEditor {
                         // send file to repo
                         using (FileStream fileStream = new FileStream(this.localConfigurationPath, FileMode.Open, FileAccess.Read)) {
                             // The file is sent in 1024-byte chunks. isFirst marks the first chunk
-                            // of a new upload, and the transfer stops at the first chunk the
-                            // server refuses.
+                            // of a new upload, and the save fails at the first chunk the server
+                            // refuses.
                             byte[] buffer = new byte[1024];
                             int read;
                             bool isFirst = true;
                             while ((read = fileStream.Read(buffer, 0, 1024)) != 0) {
                                 if (!this.repository.StoreRepositoryFile(this.fileInfo.FileName, isFirst, buffer, read, RepositoryFileType.CFG)) {
-                                    break;
+                                    MessageBox.Show(string.Format("File write failed. The repository refused the file {0}.", this.fileInfo.FileName), "ACE");
+                                    return false;
                                 }
                                 isFirst = false;
                             }
@@ -1544,6 +1546,7 @@ namespace ConfigEditor {
             }
             catch (Exception ex) {
                 MessageBox.Show(string.Format("Error: {0}", ex.Message), "ACE - Failed to save");
+                return false;
             }
 
             return true;
@@ -1715,10 +1718,13 @@ namespace ConfigEditor {
                                                               MessageBoxIcon.Warning,
                                                               MessageBoxDefaultButton.Button1);
                         // Changing the template saves first and then reloads the file from disk,
-                        // so the tree is rebuilt against the new template.
-                        if (result == DialogResult.OK) {
-                            this.SaveConfiguration(false);
+                        // so the tree is rebuilt against the new template. The reload keeps the
+                        // repository the file belongs to.
+                        if (result == DialogResult.OK && this.SaveConfiguration(false)) {
+                            AceRepositoryInterface repository = this.repository;
                             this.LoadConfiguration(this.localConfigurationPath);
+                            this.repository = repository;
+                            RefreshRepositoryState();
                         }
                     }
                 }
@@ -2271,8 +2277,9 @@ namespace ConfigEditor {
                 while (((text.Length - 50) - (ct * 50)) > 0) {
 
                     // If no space follows the search start, that pass adds no break and the text
-                    // is left to the final Substring.
-                    for (int i = 45 + (ct * 50); i < text.Length; i++) {
+                    // is left to the final Substring. A search never starts before the last
+                    // break.
+                    for (int i = Math.Max(45 + (ct * 50), start); i < text.Length; i++) {
 
                         if (text[i] == ' ') {
                             // Lines are separated by a bare carriage return, which the tooltip

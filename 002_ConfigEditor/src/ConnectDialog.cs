@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Data;
 using System.Linq;
 using System.Text;
@@ -185,6 +186,11 @@ namespace ConfigEditor
                     else
                     {
                         files = new List<string>();
+                        if (comboBoxPort.Text.Length <= 3)
+                        {
+                            MessageBox.Show("Select a serial port.", "ACE");
+                            return;
+                        }
                         // Expects names of the form "COMn" and keeps what follows "COM". For
                         // example, "COM12" gives "12" for the /C= option.
                         string serialPort = comboBoxPort.Text.Substring(3);
@@ -206,15 +212,15 @@ namespace ConfigEditor
                     }
                     startInfo.FileName = Path.Combine(new string[] { Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData),
                                     "Selnerel", "ACE", "teraterm", "ttermpro.exe" });
-                    // Disposing releases only the process handle. The terminal keeps running and
-                    // is not waited for.
-                    using (Process exeProcess = Process.Start(startInfo))
-                    {
-                    }
+                    StartTerminal(startInfo, upload);
                 }
                 catch (IOException exception)
                 {
                     MessageBox.Show("IO exception: " + exception.Message);
+                }
+                catch (Win32Exception exception)
+                {
+                    MessageBox.Show("The terminal could not be started: " + exception.Message);
                 }
             }
             else
@@ -266,21 +272,57 @@ namespace ConfigEditor
                     }
                     startInfo.FileName = Path.Combine(new string[] { Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData),
                                     "Selnerel", "ACE", "teraterm", "ttermpro.exe" });
-                    using (Process exeProcess = Process.Start(startInfo))
-                    {
-                    }
-
-                    Cursor = DefaultCursor;
+                    StartTerminal(startInfo, upload);
                 }
                 catch (IOException exception)
                 {
                     MessageBox.Show("IO exception: " + exception.Message);
+                }
+                catch (Win32Exception exception)
+                {
+                    MessageBox.Show("The terminal could not be started: " + exception.Message);
+                }
+                finally
+                {
+                    Cursor = DefaultCursor;
                 }
             }
 
             // Moves focus to Close so a following Enter closes the dialog instead of starting a
             // second session.
             OkButton.Select();
+        }
+
+        /// <summary>
+        /// Starts the terminal without waiting for it. A macro holds the login, so it is deleted
+        /// once the terminal has exited, or at once when the terminal cannot be started.
+        /// </summary>
+        private static void StartTerminal(ProcessStartInfo startInfo, string macro)
+        {
+            Process exeProcess;
+            try
+            {
+                exeProcess = Process.Start(startInfo);
+            }
+            catch (Win32Exception)
+            {
+                if (macro != null)
+                {
+                    File.Delete(macro);
+                }
+                throw;
+            }
+            if (macro == null)
+            {
+                exeProcess.Dispose();
+                return;
+            }
+            exeProcess.Exited += delegate
+            {
+                File.Delete(macro);
+                exeProcess.Dispose();
+            };
+            exeProcess.EnableRaisingEvents = true;
         }
 
         private void RadioButtonScp_CheckedChanged(object sender, EventArgs e)

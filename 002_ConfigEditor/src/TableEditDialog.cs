@@ -95,8 +95,8 @@ namespace ConfigEditor
           {
             AceCfgObjectField newValue = column.CreateInstance();
             // Adds one default value per existing row, taking the row count from the first
-            // configuration column.
-            foreach (string str in this.fieldConfiguration.TableColumns[0].Values)
+            // configuration column. A table with no columns yet has no rows.
+            foreach (string str in this.fieldConfiguration.TableColumns.Count > 0 ? this.fieldConfiguration.TableColumns[0].Values : new List<string>())
             {
               newValue.Values.Add(column.DefaultValue);
             }
@@ -1121,7 +1121,7 @@ namespace ConfigEditor
                 {
                     for (int row = 0; row < numRows; row++)
                     {
-                        cellValue = DataGrid.Rows[row].Cells[col].Value.ToString();
+                        cellValue = Convert.ToString(DataGrid.Rows[row].Cells[col].Value);
                         rowData[row, col] = cellValue;
                     }
                 }
@@ -1145,8 +1145,8 @@ namespace ConfigEditor
         }
 
     /// <summary>
-    /// These are static, so the last chosen file path is shared by all instances for the life of
-    /// the process.
+    /// These are static, so the folder of the last chosen file is shared by all instances for the
+    /// life of the process.
     /// </summary>
     private static string csvImportDir = null;
     private static string csvExportDir = null;
@@ -1174,7 +1174,7 @@ namespace ConfigEditor
         saveFileDialog.CheckFileExists = false;
 
         if (saveFileDialog.ShowDialog () == DialogResult.OK) {
-          csvExportDir = Path.GetFullPath(saveFileDialog.FileName);
+          csvExportDir = Path.GetDirectoryName(Path.GetFullPath(saveFileDialog.FileName));
 
           StringBuilder csvOutput = new StringBuilder();
 
@@ -1196,10 +1196,10 @@ namespace ConfigEditor
           foreach ( DataGridViewRow dataGridViewRow in this.DataGrid.Rows ) {
             cellValues.Clear();
             foreach ( DataGridViewCell dataGridViewCell in dataGridViewRow.Cells ) {
-                        if(dataGridViewCell.Value.ToString().Contains(",") || dataGridViewCell.Value.ToString().Contains("\"")) {
-                            cellValues.Add("\"" + dataGridViewCell.Value.ToString().Replace("\"", "\"\"") + "\"");
+                        if(Convert.ToString(dataGridViewCell.Value).Contains(",") || Convert.ToString(dataGridViewCell.Value).Contains("\"")) {
+                            cellValues.Add("\"" + Convert.ToString(dataGridViewCell.Value).Replace("\"", "\"\"") + "\"");
                         } else {
-              cellValues.Add(dataGridViewCell.Value.ToString());
+              cellValues.Add(Convert.ToString(dataGridViewCell.Value));
             }
             }
 
@@ -1232,14 +1232,14 @@ namespace ConfigEditor
         openFileDialog.DefaultExt = "csv";
 
         if (openFileDialog.ShowDialog () == DialogResult.OK) {
-          csvImportDir = Path.GetFullPath(openFileDialog.FileName);
+          csvImportDir = Path.GetDirectoryName(Path.GetFullPath(openFileDialog.FileName));
 
           var lines = new List<string> ();
 
           try {
             // TextFieldParser undoes the CSV quoting. The fields are joined with tabs here and
             // split on tabs again below.
-            TextFieldParser parser = new TextFieldParser(openFileDialog.FileName);
+            using (TextFieldParser parser = new TextFieldParser(openFileDialog.FileName)) {
             parser.TrimWhiteSpace = false;
             parser.TextFieldType = FieldType.Delimited;
             parser.Delimiters = new String[] { "," };
@@ -1250,14 +1250,13 @@ namespace ConfigEditor
               string[] fields = parser.ReadFields ();
               lines.Add (String.Join("\t", fields));
             }
+            }
           } catch (Exception ex) {
             MessageBox.Show ( $"Could not read file: {ex.Message}", "File error");
             return;
           }
 
           string [] lines_array = lines.ToArray ();
-
-          this.DataGrid.Rows.Clear ();
 
           // rowNumber 1 is the header. It must have exactly as many fields as the grid has
           // columns, with the same names in the same order, compared ignoring case.
@@ -1281,6 +1280,14 @@ namespace ConfigEditor
                     return;
                   }
                 }
+
+                // The table rows are replaced only once the header matches and every data line
+                // has a field for each column.
+                if (Array.Exists (lines_array, l => l.Length > 0 && l.Split ('\t').Length < this.DataGrid.Columns.Count)) {
+                  MessageBox.Show ("A line of the import file has fewer fields than the table has columns.", "Import error");
+                  return;
+                }
+                this.DataGrid.Rows.Clear ();
 
                 rowNumber++;
                 continue;
@@ -1350,8 +1357,9 @@ namespace ConfigEditor
                 // space adds no break.
                 for (; (text.Length - 50 > nLines * 50); nLines++)
                 {
-                    // break at the first space from position 45 of the current 50-character segment on
-                    for (int i = 45 + (nLines * 50); i < text.Length; i++)
+                    // break at the first space from position 45 of the current 50-character segment on,
+                    // and never before the last break
+                    for (int i = Math.Max(45 + (nLines * 50), oldIndex); i < text.Length; i++)
                     {
                         if (text[i] == ' ')
                         {
@@ -1373,20 +1381,22 @@ namespace ConfigEditor
     {
           DataGridView grid = sender as DataGridView;
               string rowNumber = (e.RowIndex+1).ToString();
-          StringFormat centerFormat = new StringFormat()
+          using (StringFormat centerFormat = new StringFormat()
           {
               Alignment = StringAlignment.Center,
               LineAlignment = StringAlignment.Center
-          };
+          }) {
               Rectangle headerBounds = new Rectangle(e.RowBounds.Left, e.RowBounds.Top, grid.RowHeadersWidth, e.RowBounds.Height);
           // The row header shows a 1-based row number, matching the Row label.
           e.Graphics.DrawString(rowNumber, this.Font, SystemBrushes.ControlText, headerBounds, centerFormat);
+          }
     }
 
     private void CancelButton_Click (object sender, EventArgs e) {
       if (this.nonEditable)
       {
         this.Dispose();
+        return;
       }
 
       // Either flag counts as a change. configAltered2 keeps the prompt for column changes even

@@ -236,6 +236,10 @@ namespace FieldBase
             {
                 components.Dispose();
             }
+            if (disposing)
+            {
+                toolTipButonHelp.Dispose();
+            }
             base.Dispose(disposing);
         }
 

@@ -343,13 +343,15 @@ namespace TemplateEditor
 
                         // verify user account
 
-                        UserAccountDialog dlg2 = new UserAccountDialog(repository, repositoryUserAccount);
-                        if (dlg2.ShowDialog() == DialogResult.OK)
+                        using (UserAccountDialog dlg2 = new UserAccountDialog(repository, repositoryUserAccount))
                         {
-                            repositoryUserAccount = dlg2.UserAccount;
-                            settings.RepositoryUserName = dlg2.UserAccount;
-                            settings.Save();
-                            result = true;
+                            if (dlg2.ShowDialog() == DialogResult.OK)
+                            {
+                                repositoryUserAccount = dlg2.UserAccount;
+                                settings.RepositoryUserName = dlg2.UserAccount;
+                                settings.Save();
+                                result = true;
+                            }
                         }
                     }
                 }
@@ -398,10 +400,11 @@ namespace TemplateEditor
                                 // later one, and bytes passes the valid length because the last
                                 // chunk is usually shorter than the buffer. For example, a
                                 // 2500-byte file goes up as 1024, 1024 and 452 bytes. A false
-                                // return from the server stops the loop.
+                                // return from the server fails the save.
                                 if (!repository.StoreRepositoryFile(fileInfo.FileName, first, fileBuffer, bytes, RepositoryFileType.TMP))
                                 {
-                                    break;
+                                    MessageBox.Show($"File write failed. The repository refused the file {fileInfo.FileName}.", "ACE");
+                                    return false;
                                 }
                                 first = false;
                             }
@@ -423,6 +426,7 @@ namespace TemplateEditor
             catch(Exception e)
             {
                 MessageBox.Show($"Error: {e.Message}", "ACE - Failed to save");
+                return false;
             }
             return true;
         }
@@ -586,12 +590,14 @@ namespace TemplateEditor
                         // DoEvents lets the wait cursor show before the blocking parse.
                         Application.DoEvents();
                         filename = dlg.FileName;
-                        fileInfo = new RepositoryFileInfo();
-                        fileInfo.FileName = Path.GetFileNameWithoutExtension(filename);
                         try
                         {
-                            template = new AceTemplate();
-                            template.ParseFromXml(filename);
+                            // The open template stays until the new file has been read.
+                            AceTemplate newTemplate = new AceTemplate();
+                            newTemplate.ParseFromXml(filename);
+                            template = newTemplate;
+                            fileInfo = new RepositoryFileInfo();
+                            fileInfo.FileName = Path.GetFileNameWithoutExtension(filename);
                             localFilePath = filename;
                             tvw.Nodes.Clear();
                             PopulateObjectTree(null, template.RootNodeType);
@@ -618,6 +624,7 @@ namespace TemplateEditor
                     {
                         Cursor = Cursors.WaitCursor;
                         Application.DoEvents();
+                        RepositoryFileInfo previousFileInfo = this.fileInfo;
                         this.fileInfo = dlg.FileInfo;
                         filename = fileInfo.FileName;
                         int version = fileInfo.Version;
@@ -644,8 +651,9 @@ namespace TemplateEditor
                                 // saves write back to that same local path.
                                 if (StreamFileFromRepository(configFolder, settings.RepositoryAddress, fileInfo.FileName, fileInfo.Version, RepositoryFileType.TMP))
                                 {
-                                    template = new AceTemplate();
-                                    template.ParseFromXml(configFolder);
+                                    AceTemplate newTemplate = new AceTemplate();
+                                    newTemplate.ParseFromXml(configFolder);
+                                    template = newTemplate;
                                     localFilePath = configFolder;
                                     tvw.Nodes.Clear();
                                     PopulateObjectTree(null, template.RootNodeType);
@@ -658,6 +666,11 @@ namespace TemplateEditor
                         catch (Exception e)
                         {
                             MessageBox.Show($"Error while creating file: {e.Message}");
+                        }
+                        // A failed download leaves the open template and its file info.
+                        if (!opened)
+                        {
+                            this.fileInfo = previousFileInfo;
                         }
                         Cursor = Cursors.Default;
                     }
@@ -1129,6 +1142,14 @@ namespace TemplateEditor
 
         private void installDefaultMenuItem_Click(object sender, EventArgs e)
         {
+            // Unsaved edits get the same save prompt as Open.
+            if (this.fileInfo != null)
+            {
+                if (!CloseTemplate())
+                {
+                    return;
+                }
+            }
             string folder = Path.GetDirectoryName(Application.ExecutablePath);
             folder = Path.Combine(folder, "Default");
             templateIssues = string.Empty;
@@ -1136,7 +1157,7 @@ namespace TemplateEditor
             {
                 dlg.Title = "Select template file";
                 dlg.InitialDirectory = folder;
-                dlg.Filter = "Template Files (*.xml)|*.*|All Files (*.*)|*.*";
+                dlg.Filter = "Template Files (*.xml)|*.xml|All Files (*.*)|*.*";
                 dlg.FilterIndex = 1;
                 dlg.RestoreDirectory = true;
                 dlg.Multiselect = false;
@@ -1148,8 +1169,9 @@ namespace TemplateEditor
                     string filename = dlg.FileName;
                     try
                     {
-                        template = new AceTemplate();
-                        template.ParseFromXml(filename);
+                        AceTemplate newTemplate = new AceTemplate();
+                        newTemplate.ParseFromXml(filename);
+                        template = newTemplate;
                         localFilePath = filename;
                         fileInfo = new RepositoryFileInfo();
                         // The display name comes from the template's Name, while localFilePath
