@@ -421,6 +421,23 @@ namespace ACE.Tests
         }
 
         [Fact]
+        public void TheTreeMenuOpensOnlyOverANode()
+        {
+            ConfigForm child = OpenPlant(1);
+            ContextMenuStrip menu = Get<ContextMenuStrip>(child, "contextTreeMenu");
+            Call(child, "tvw_Click", null, new MouseEventArgs(MouseButtons.Right, 1, 5, child.tvw.Height - 5, 0));
+            menu.Show(child.tvw, 5, child.tvw.Height - 5);
+            Assert.False(menu.Visible);
+
+            Rectangle bounds = child.tvw.Nodes[0].Bounds;
+            Call(child, "tvw_Click", null, new MouseEventArgs(MouseButtons.Right, 1, bounds.X + 2, bounds.Y + 2, 0));
+            menu.Show(child.tvw, bounds.X + 2, bounds.Y + 2);
+            Assert.True(menu.Visible);
+            Assert.False(Get<ToolStripMenuItem>(child, "deleteChildMenuItem").Enabled);
+            menu.Close();
+        }
+
+        [Fact]
         public void DeleteAnObject()
         {
             ConfigForm child = OpenPlant(2);

@@ -301,6 +301,44 @@ namespace ACE.Tests
         }
 
         [Fact]
+        public void RenameInTree_RefusesANameAnotherTypeHas()
+        {
+            using (MainForm form = FormWithDefault())
+            {
+                TreeNode node = Node(form, "System/Channel");
+                Set(form, "contextTreeNode", node);
+                node.BeginEdit();
+                NodeLabelEditEventArgs edit = new NodeLabelEditEventArgs(node, "system");
+                using (new TemplateEditorModals(Press(DialogResult.OK)))
+                {
+                    Call(form, "tvw_AfterLabelEdit", null, edit);
+                }
+                Assert.True(edit.CancelEdit);
+                Assert.Equal(new[] { "Channel", "System" }, Template(form).NodeList.Keys.OrderBy(k => k));
+                Assert.False(Get<bool>(form, "IsFileModified"));
+            }
+        }
+
+        [Fact]
+        public void ContextMenu_OpensOnlyOverANode()
+        {
+            using (MainForm form = FormWithDefault())
+            {
+                TreeView tvw = Get<TreeView>(form, "tvw");
+                ContextMenuStrip menu = Get<ContextMenuStrip>(form, "contextMenuStrip1");
+                Call(form, "tvw_Click", null, new MouseEventArgs(MouseButtons.Right, 1, 5, tvw.Height - 5, 0));
+                menu.Show(tvw, 5, tvw.Height - 5);
+                Assert.False(menu.Visible);
+
+                System.Drawing.Rectangle bounds = Node(form, "System").Bounds;
+                Call(form, "tvw_Click", null, new MouseEventArgs(MouseButtons.Right, 1, bounds.X + 2, bounds.Y + 2, 0));
+                menu.Show(tvw, bounds.X + 2, bounds.Y + 2);
+                Assert.True(menu.Visible);
+                menu.Close();
+            }
+        }
+
+        [Fact]
         public void TemplateProperties_ChangesTheDefaultProperties()
         {
             using (MainForm form = FormWithDefault())

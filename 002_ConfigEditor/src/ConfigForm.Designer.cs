@@ -154,6 +154,7 @@ namespace ConfigEditor {
             this.collapseBranchToolStripMenuItem,
             this.renameNodeToolStripMenuItem});
             this.contextTreeMenu.Name = "contextTreeMenu";
+            this.contextTreeMenu.Opening += new System.ComponentModel.CancelEventHandler(this.contextTreeMenu_Opening);
             this.contextTreeMenu.Size = new System.Drawing.Size(160, 180);
             // 
             // addChildMenuItem

@@ -713,6 +713,12 @@ namespace ConfigEditor {
             }
         }
 
+        private void contextTreeMenu_Opening(object sender, System.ComponentModel.CancelEventArgs e) {
+            // The commands are set up for the node that was right-clicked; over empty space there
+            // is none.
+            e.Cancel = this.contextTreeNode == null;
+        }
+
         private void tvw_Click(object sender, EventArgs e) {
             MouseEventArgs evnt = e as MouseEventArgs;
             if (evnt != null && evnt.Button == MouseButtons.Right) {

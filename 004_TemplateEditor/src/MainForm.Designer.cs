@@ -299,6 +299,7 @@ namespace TemplateEditor
             this.deleteMenuItem,
             this.addChildMenuItem});
             this.contextMenuStrip1.Name = "contextMenuStrip1";
+            this.contextMenuStrip1.Opening += new System.ComponentModel.CancelEventHandler(this.contextMenuStrip1_Opening);
             this.contextMenuStrip1.Size = new System.Drawing.Size(175, 70);
             // 
             // editFieldsMenuItem

@@ -167,6 +167,12 @@ namespace TemplateEditor
             }
         }
 
+        private void contextMenuStrip1_Opening(object sender, CancelEventArgs e)
+        {
+            // The commands act on the node that was right-clicked; over empty space there is none.
+            e.Cancel = contextTreeNode == null;
+        }
+
         private void deleteMenuItem_Click(object sender, EventArgs e)
         {
             TreeNode parentNode = this.contextTreeNode.Parent;
@@ -292,6 +298,14 @@ namespace TemplateEditor
                 e.CancelEdit = true;
             }
             AceNodeType node = template.FindNodeOfType(oldName);
+            // A name another type already has is refused, as Edit Properties refuses it.
+            AceNodeType other = template.FindNodeOfType(nodeName);
+            if (other != null && other != node)
+            {
+                MessageBox.Show($"The object type {nodeName} already exists.", "ACE Template Editor");
+                e.CancelEdit = true;
+                return;
+            }
             node.TypeName = nodeName;
             template.ReplaceChild(oldName, node);
             if (this.contextTreeNode.Parent == null)
