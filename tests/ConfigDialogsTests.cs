@@ -255,6 +255,24 @@ namespace ACE.Tests
             Assert.Equal("", reloaded.Properties.FtpCredentials.Hostname);
         }
 
+        [Fact]
+        public void PropertiesChangeTheTemplateOfANewConfigurationOnlyOnceItIsSaved()
+        {
+            File.Copy(TemplatePath("Default"), TemplatePath("Other"));
+            form.CreateConfiguration(TemplatePath("Default"));
+
+            WhenShown<ConfigPropertiesDialog>(dialog =>
+            {
+                Find<TextBox>(dialog, "textBoxTemplate").Text = TemplatePath("Other");
+                Click(dialog, "buttonOK");
+            });
+            Handler("filePropertiesItem_Click");
+
+            Assert.StartsWith("left open", messages.Last());
+            Assert.Equal("Other", form.configuration.Properties.BaseTemplateName);
+            Assert.Equal("New File*", form.Text);
+        }
+
         [Theory]
         [InlineData(null, false)]
         [InlineData("missing.xml", true)]
