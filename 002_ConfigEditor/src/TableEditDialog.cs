@@ -1196,10 +1196,11 @@ namespace ConfigEditor
           foreach ( DataGridViewRow dataGridViewRow in this.DataGrid.Rows ) {
             cellValues.Clear();
             foreach ( DataGridViewCell dataGridViewCell in dataGridViewRow.Cells ) {
-                        if(Convert.ToString(dataGridViewCell.Value).Contains(",") || Convert.ToString(dataGridViewCell.Value).Contains("\"")) {
-                            cellValues.Add("\"" + Convert.ToString(dataGridViewCell.Value).Replace("\"", "\"\"") + "\"");
+                        string cellText = Convert.ToString(dataGridViewCell.Value);
+                        if(cellText.Contains(",") || cellText.Contains("\"")) {
+                            cellValues.Add("\"" + cellText.Replace("\"", "\"\"") + "\"");
                         } else {
-              cellValues.Add(Convert.ToString(dataGridViewCell.Value));
+              cellValues.Add(cellText);
             }
             }
 
