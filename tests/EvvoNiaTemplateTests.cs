@@ -10,7 +10,7 @@ namespace ACE.Tests
     public class EvvoNiaTemplateTests
     {
         /// <summary>
-        /// The default template, as copied beside the test assembly from 004_TemplateEditor/Default.
+        /// The default template, as copied beside the test assembly from TemplateEditor/Default.
         /// </summary>
         internal static AceTemplate LoadDefault()
         {

@@ -10,7 +10,7 @@ using Xunit;
 namespace ACE.Tests
 {
     /// <summary>
-    /// The field controls of 003_FieldBase, made by ConfigForm.CreateFieldControl from the default
+    /// The field controls of FieldBase, made by ConfigForm.CreateFieldControl from the default
     /// template's fields. No form is shown, so no Validating (and no MessageBox) is ever reached.
     /// </summary>
     public class FieldBaseTests : IDisposable
