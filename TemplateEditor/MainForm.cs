@@ -151,15 +151,15 @@ namespace TemplateEditor
 
         private void tvw_Click(object sender, EventArgs e)
         {
-            MouseEventArgs kk = e as MouseEventArgs;
-            if (kk != null)
+            MouseEventArgs mouseArgs = e as MouseEventArgs;
+            if (mouseArgs != null)
             {
                 // The context-menu handlers act on contextTreeNode, set here. A right-click also
                 // selects the node so the highlighted node is the one acted on.
-                contextTreeNode = tvw.GetNodeAt(kk.X, kk.Y);
+                contextTreeNode = tvw.GetNodeAt(mouseArgs.X, mouseArgs.Y);
                 if (contextTreeNode != null)
                 {
-                    if (kk.Button == MouseButtons.Right)
+                    if (mouseArgs.Button == MouseButtons.Right)
                     {
                         tvw.SelectedNode = contextTreeNode;
                     }
