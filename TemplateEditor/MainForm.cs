@@ -641,7 +641,6 @@ namespace TemplateEditor
                         RepositoryFileInfo previousFileInfo = this.fileInfo;
                         this.fileInfo = dlg.FileInfo;
                         filename = fileInfo.FileName;
-                        int version = fileInfo.Version;
                         try
                         {
                             if (!string.IsNullOrEmpty(filename))
@@ -762,9 +761,8 @@ namespace TemplateEditor
                 bSuccess = true;
                 fileStream.Close();
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                string message = e.Message;
                 MessageBox.Show($"Failed to open the file: {Path.GetFileName(pathToFile)}", "ACE");
             }
             return bSuccess;
