@@ -141,12 +141,12 @@ namespace TemplateEditor
 
         private void saveMenuItem_Click(object sender, EventArgs e)
         {
-            SaveConfiguration(false);
+            SaveTemplate(false);
         }
 
         private void saveAsMenuItem_Click(object sender, EventArgs e)
         {
-            SaveConfiguration(true);
+            SaveTemplate(true);
         }
 
         private void tvw_Click(object sender, EventArgs e)
@@ -379,11 +379,11 @@ namespace TemplateEditor
             return result;
         }
 
-        private bool SaveConfiguration(bool forceSaveAs)
+        private bool SaveTemplate(bool forceSaveAs)
         {
             if (fileInfo == null || forceSaveAs)
             {
-                if (!SaveAsConfiguration())
+                if (!SaveAsTemplate())
                 {
                     return false;
                 }
@@ -445,7 +445,7 @@ namespace TemplateEditor
             return true;
         }
 
-        private bool SaveAsConfiguration()
+        private bool SaveAsTemplate()
         {
             bool bResult = false;
             if (repository == null)
@@ -550,7 +550,7 @@ namespace TemplateEditor
                     case DialogResult.Yes:
                         // Closing goes ahead only if the save succeeded. "No" leaves okToClose
                         // true.
-                        okToClose = SaveConfiguration(false);
+                        okToClose = SaveTemplate(false);
                         break;
 
                     case DialogResult.Cancel:
