@@ -502,23 +502,23 @@ namespace TemplateEditor
                             }
                             this.fileInfo.FileName = name;
 
-                            string configFolder = Path.Combine(AceDataFolder, RepositoryFileType.TMP.ToString());
+                            string templatePath = Path.Combine(AceDataFolder, RepositoryFileType.TMP.ToString());
 
-                            if (!Directory.Exists(configFolder))
+                            if (!Directory.Exists(templatePath))
                             {
-                                Directory.CreateDirectory(configFolder);
+                                Directory.CreateDirectory(templatePath);
                             }
 
-                            // The local path is <AceDataFolder>\Template\<name>.xml. For example,
-                            // the name "Pump" gives ...\Template\Pump.xml, and ".xml" is not
+                            // The local path is <AceDataFolder>\TMP\<name>.xml. For example,
+                            // the name "Pump" gives ...\TMP\Pump.xml, and ".xml" is not
                             // doubled if the name already ends in it.
-                            configFolder = Path.Combine(configFolder, name);
+                            templatePath = Path.Combine(templatePath, name);
 
-                            if(!configFolder.EndsWith(".xml", StringComparison.OrdinalIgnoreCase))
+                            if(!templatePath.EndsWith(".xml", StringComparison.OrdinalIgnoreCase))
                             {
-                                configFolder += ".xml";
+                                templatePath += ".xml";
                             }
-                            localFilePath = configFolder;
+                            localFilePath = templatePath;
                             bResult = true;
                         }
                     }
@@ -582,17 +582,17 @@ namespace TemplateEditor
 
             if (repository == null)
             {
-                string configFolder = Path.Combine(AceDataFolder, RepositoryFileType.TMP.ToString());
+                string templatePath = Path.Combine(AceDataFolder, RepositoryFileType.TMP.ToString());
 
-                if (!Directory.Exists(configFolder))
+                if (!Directory.Exists(templatePath))
                 {
-                    Directory.CreateDirectory(configFolder);
+                    Directory.CreateDirectory(templatePath);
                 }
 
                 using (OpenFileDialog dlg = new OpenFileDialog())
                 {
                     dlg.Title = "Select template file";
-                    dlg.InitialDirectory = configFolder;
+                    dlg.InitialDirectory = templatePath;
                     dlg.Filter = "Template Files (*.xml)|*.xml|All Files (*.*)|*.*";
                     dlg.FilterIndex = 1;
                     dlg.RestoreDirectory = true;
@@ -645,29 +645,29 @@ namespace TemplateEditor
                         {
                             if (!string.IsNullOrEmpty(filename))
                             {
-                                string configFolder = Path.Combine(AceDataFolder, RepositoryFileType.TMP.ToString());
+                                string templatePath = Path.Combine(AceDataFolder, RepositoryFileType.TMP.ToString());
 
-                                if (!Directory.Exists(configFolder))
+                                if (!Directory.Exists(templatePath))
                                 {
-                                    Directory.CreateDirectory(configFolder);
+                                    Directory.CreateDirectory(templatePath);
                                 }
 
-                                configFolder = Path.Combine(configFolder, fileInfo.FileName);
+                                templatePath = Path.Combine(templatePath, fileInfo.FileName);
 
-                                if (!configFolder.EndsWith(".xml", StringComparison.OrdinalIgnoreCase))
+                                if (!templatePath.EndsWith(".xml", StringComparison.OrdinalIgnoreCase))
                                 {
-                                    configFolder += ".xml";
+                                    templatePath += ".xml";
                                 }
 
                                 // The repository copy is downloaded into
-                                // <AceDataFolder>\Template\<name>.xml and parsed from there. Later
+                                // <AceDataFolder>\TMP\<name>.xml and parsed from there. Later
                                 // saves write back to that same local path.
-                                if (StreamFileFromRepository(configFolder, settings.RepositoryAddress, fileInfo.FileName, fileInfo.Version, RepositoryFileType.TMP))
+                                if (StreamFileFromRepository(templatePath, settings.RepositoryAddress, fileInfo.FileName, fileInfo.Version, RepositoryFileType.TMP))
                                 {
                                     AceTemplate newTemplate = new AceTemplate();
-                                    newTemplate.ParseFromXml(configFolder);
+                                    newTemplate.ParseFromXml(templatePath);
                                     template = newTemplate;
-                                    localFilePath = configFolder;
+                                    localFilePath = templatePath;
                                     tvw.Nodes.Clear();
                                     PopulateObjectTree(null, template.RootNodeType);
                                     template.Nodes = null;
@@ -1127,17 +1127,17 @@ namespace TemplateEditor
                         // the import its repository state.
                         RefreshRepositoryState();
 
-                        string configFolder = Path.Combine(AceDataFolder, RepositoryFileType.TMP.ToString());
+                        string templatePath = Path.Combine(AceDataFolder, RepositoryFileType.TMP.ToString());
 
-                        if (!Directory.Exists(configFolder))
+                        if (!Directory.Exists(templatePath))
                         {
-                            Directory.CreateDirectory(configFolder);
+                            Directory.CreateDirectory(templatePath);
                         }
 
                         // The imported template is not written here. The path is only set for the
                         // first save, and marking it modified makes closing prompt for that save.
-                        configFolder = Path.Combine(configFolder, fileInfo.FileName + ".xml");
-                        localFilePath = configFolder;
+                        templatePath = Path.Combine(templatePath, fileInfo.FileName + ".xml");
+                        localFilePath = templatePath;
                         tvw.Nodes.Clear();
                         PopulateObjectTree(null, template.RootNodeType);
                         RefreshWindow();
