@@ -423,7 +423,7 @@ namespace EvvoNia {
                 }
                 // Written as a 4-byte int through BinaryWriter, so little-endian. A UINT16 column
                 // and an 8-byte STRING column give 10 bytes per row; 3 rows give 30.
-                writer.Write((int)(bytesPerRow * rowCount));
+                writer.Write(bytesPerRow * rowCount);
             }
             else if (DataType == AceFieldTypes.UINT16LIST) {
                 // For this table type, just write the total number of uint16's elements in this table. 
