@@ -309,27 +309,27 @@ namespace EvvoNia {
             }
 
             if (Top != -1) {
-                XmlElement helpTextElement = xml.CreateElement("Top");
-                helpTextElement.InnerText = Top.ToString();
-                fieldElement.AppendChild(helpTextElement);
+                XmlElement layoutElement = xml.CreateElement("Top");
+                layoutElement.InnerText = Top.ToString();
+                fieldElement.AppendChild(layoutElement);
             }
 
             if (Left != -1) {
-                XmlElement helpTextElement = xml.CreateElement("Left");
-                helpTextElement.InnerText = Left.ToString();
-                fieldElement.AppendChild(helpTextElement);
+                XmlElement layoutElement = xml.CreateElement("Left");
+                layoutElement.InnerText = Left.ToString();
+                fieldElement.AppendChild(layoutElement);
             }
 
             if (Height != -1) {
-                XmlElement helpTextElement = xml.CreateElement("Height");
-                helpTextElement.InnerText = Height.ToString();
-                fieldElement.AppendChild(helpTextElement);
+                XmlElement layoutElement = xml.CreateElement("Height");
+                layoutElement.InnerText = Height.ToString();
+                fieldElement.AppendChild(layoutElement);
             }
 
             if (Width != -1) {
-                XmlElement helpTextElement = xml.CreateElement("Width");
-                helpTextElement.InnerText = Width.ToString();
-                fieldElement.AppendChild(helpTextElement);
+                XmlElement layoutElement = xml.CreateElement("Width");
+                layoutElement.InnerText = Width.ToString();
+                fieldElement.AppendChild(layoutElement);
             }
 
 
