@@ -38,9 +38,9 @@ namespace EvvoNia {
         }
         public AceUff Compile(AceTemplate aceTemplate) {
             AceUff uff = new AceUff(Properties.Name, Properties.Version, aceTemplate.Version);
-            AceCfgNode childNode = Nodes;
-            if (childNode != null) {
-                childNode.Compile(uff, aceTemplate);
+            AceCfgNode rootNode = Nodes;
+            if (rootNode != null) {
+                rootNode.Compile(uff, aceTemplate);
             }
             return uff;
         }
@@ -204,21 +204,21 @@ namespace EvvoNia {
                 xml.Load(fs);
             }
             if (xml.HasChildNodes) {
-                foreach (XmlNode child1 in xml.ChildNodes) {
-                    if (child1.NodeType == XmlNodeType.Element && child1.Name.Equals("Template") && child1.HasChildNodes) {
-                        foreach (XmlNode child2 in child1.ChildNodes) {
-                            switch (child2.Name) {
+                foreach (XmlNode node in xml.ChildNodes) {
+                    if (node.NodeType == XmlNodeType.Element && node.Name.Equals("Template") && node.HasChildNodes) {
+                        foreach (XmlNode templateNode in node.ChildNodes) {
+                            switch (templateNode.Name) {
                                 case "TemplateProperties":
                                     // Replaces all properties, so any value absent from the file
                                     // returns to the constructor default.
-                                    Properties = new AceCfgProperties(child2);
+                                    Properties = new AceCfgProperties(templateNode);
                                     break;
                                 case "Nodes":
                                     // The Nodes element must hold exactly one child, the root
                                     // Node. Otherwise the tree is left as it was. A comment beside
                                     // the root counts as a child.
-                                    if (child2.ChildNodes.Count == 1) {
-                                        XmlNode firstChild = child2.FirstChild;
+                                    if (templateNode.ChildNodes.Count == 1) {
+                                        XmlNode firstChild = templateNode.FirstChild;
                                         if (firstChild.Name.Equals("Node")) {
                                             Nodes = new AceCfgNode(firstChild);
                                         }
