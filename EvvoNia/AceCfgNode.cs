@@ -359,8 +359,7 @@ namespace EvvoNia {
                         }
                     }
 
-                    XmlElement tmp = field.SaveToXml(xml, field);
-                    fieldEl.AppendChild(tmp);
+                    fieldEl.AppendChild(field.SaveToXml(xml, field));
                 }
 
                 el.AppendChild(fieldEl);
