@@ -88,24 +88,24 @@ namespace EvvoNia
         public AceNodeType ParseObjectFromOdf(string odfFileName)
         {
             int paramIndex = 0;
-            AceNodeType tempReferencedFile = null;
+            AceNodeType nodeType = null;
             try
             {
                 IniParser newObject = new IniParser(Path.Combine(aceObjectFolder, odfFileName));
-                tempReferencedFile = new AceNodeType(GetTypeFromOdfFileName(odfFileName));
+                nodeType = new AceNodeType(GetTypeFromOdfFileName(odfFileName));
 
-                tempReferencedFile.Parent = string.Empty;
-                tempReferencedFile.IconFileName = newObject.GetSetting("Object", "IconFile");
-                tempReferencedFile.CompiledFileSpec = newObject.GetSetting("Object", "DownFile");
+                nodeType.Parent = string.Empty;
+                nodeType.IconFileName = newObject.GetSetting("Object", "IconFile");
+                nodeType.CompiledFileSpec = newObject.GetSetting("Object", "DownFile");
 
                 int instanceCount;
                 if (int.TryParse(newObject.GetSetting("Object", "MinInstance"), out instanceCount))
                 {
-                    tempReferencedFile.MinimumInstance = instanceCount;
+                    nodeType.MinimumInstance = instanceCount;
                 }
                 if (int.TryParse(newObject.GetSetting("Object", "MaxInstance"), out instanceCount))
                 {
-                    tempReferencedFile.MaximumInstance = instanceCount;
+                    nodeType.MaximumInstance = instanceCount;
                 }
                 for (paramIndex = 0; paramIndex < 10000; paramIndex++)
                 {
@@ -134,11 +134,11 @@ namespace EvvoNia
                             // and is not kept as a field.
                             if (fieldName.ToUpper().Equals("ENABLED"))
                             {
-                                tempReferencedFile.Enabled = newField.DefaultValue.Equals("1");
+                                nodeType.Enabled = newField.DefaultValue.Equals("1");
                             }
                             else
                             {
-                                tempReferencedFile.Fields.Add(newField);
+                                nodeType.Fields.Add(newField);
                             }
                         }
                     }
@@ -154,7 +154,7 @@ namespace EvvoNia
                         break;
                     }
                     string objectType = GetTypeFromOdfFileName(childOdfFilename);
-                    tempReferencedFile.Children.Add(objectType);
+                    nodeType.Children.Add(objectType);
                 }
             }
             catch (FileNotFoundException)
@@ -164,7 +164,7 @@ namespace EvvoNia
             catch
             {
             }
-            return tempReferencedFile;
+            return nodeType;
         }
 
         /// <summary>
@@ -254,8 +254,8 @@ namespace EvvoNia
                         {
                             break;
                         }
-                        string objectType1 = GetTypeFromOdfFileName(childOdfFilename);
-                        newObjectType.Children.Add(objectType1);
+                        string childType = GetTypeFromOdfFileName(childOdfFilename);
+                        newObjectType.Children.Add(childType);
                     }
 
                     if (template.AddChildToTree(newObjectType))
@@ -425,11 +425,11 @@ namespace EvvoNia
                     if (splitPos >= 1 && option.Length > splitPos)
                     {
                         string defaultValue = option.Substring(0, splitPos);
-                        string field = option.Substring(splitPos + 1);
-                        AceFieldDefinition field1 = new AceFieldDefinition("UINT16");
-                        field1.Name = field;
-                        field1.DefaultValue = defaultValue;
-                        outValue.Add(field1);
+                        string columnName = option.Substring(splitPos + 1);
+                        AceFieldDefinition column = new AceFieldDefinition("UINT16");
+                        column.Name = columnName;
+                        column.DefaultValue = defaultValue;
+                        outValue.Add(column);
                     }
                 }
             }
