@@ -84,11 +84,11 @@ namespace EvvoNia
                 string nodeName = string.Empty;
 
                 // Remove extension for node name
-                string[] test = odfFileName.Split('.');
+                string[] nameParts = odfFileName.Split('.');
                 // Split always returns at least one element, so the node name is the text before
                 // the first dot: "RADAR.ODF" gives "RADAR", and "A.B.ODF" gives "A".
-                if (test.Length >= 1)
-                    nodeName = test[0];
+                if (nameParts.Length >= 1)
+                    nodeName = nameParts[0];
                 else
                     nodeName = odfFileName;
 
@@ -155,13 +155,13 @@ namespace EvvoNia
                     // and passing the failure up.
                     for (i = 0; i < 10000 && success; i++)
                     {
-                        string obj = ini.GetSetting("Object", string.Format("Child{0:D4}", i));
+                        string childOdfFileName = ini.GetSetting("Object", string.Format("Child{0:D4}", i));
 
-                        if (string.IsNullOrEmpty(obj))
+                        if (string.IsNullOrEmpty(childOdfFileName))
                             break;
 
-                        node.Children.Add(obj.Split('.')[0]);
-                        success=ParseObject(obj, nodeName);
+                        node.Children.Add(childOdfFileName.Split('.')[0]);
+                        success=ParseObject(childOdfFileName, nodeName);
                     }
                 }
             }
