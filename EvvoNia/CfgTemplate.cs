@@ -1222,7 +1222,7 @@ namespace EvvoNia
                 templateElement.AppendChild( nodesElement );
             }
 
-            string builder;
+            string outputFile;
             XmlWriterSettings settings = new XmlWriterSettings();
             settings.Indent = true;
 
@@ -1234,13 +1234,13 @@ namespace EvvoNia
                     xw.Flush();
                     // Read after Flush and inside the writer block, so all of the output is
                     // already in the buffer.
-                    builder = sw.GetStringBuilder().ToString();
+                    outputFile = sw.GetStringBuilder().ToString();
                 }
             }
 
             // Actually write the file
 
-            File.WriteAllText( xmlFileName, builder, Encoding.UTF8 );   // <----  Adds the preamble !!!!
+            File.WriteAllText( xmlFileName, outputFile, Encoding.UTF8 );   // <----  Adds the preamble !!!!
 
             xml = null;
         }
