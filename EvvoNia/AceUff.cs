@@ -164,8 +164,8 @@ namespace EvvoNia
             // length.
             int fileDataOffset = headerSize;
 
-            MemoryStream originalStream = new MemoryStream();
-            BinaryWriter origWriter = new BinaryWriter(originalStream);
+            MemoryStream tableStream = new MemoryStream();
+            BinaryWriter tableWriter = new BinaryWriter(tableStream);
 
             using (MemoryStream dataStream = new MemoryStream())
             {
@@ -181,9 +181,9 @@ namespace EvvoNia
                         else
                         {
                             // Names are cut to 12 characters, or NUL-padded when shorter.
-                            origWriter.Write(StringToByteArray(file.Name, 12));
-                            origWriter.Write(file.Data.Length);
-                            origWriter.Write(fileDataOffset);
+                            tableWriter.Write(StringToByteArray(file.Name, 12));
+                            tableWriter.Write(file.Data.Length);
+                            tableWriter.Write(fileDataOffset);
 
                             dataStream.Write(file.Data, 0, file.Data.Length);
                             fileDataOffset += file.Data.Length;
@@ -193,14 +193,14 @@ namespace EvvoNia
 
                 MemoryStream outputStream = new MemoryStream();
                 BinaryWriter outWriter = new BinaryWriter(outputStream);
-                byte[] oldData = originalStream.ToArray();
-                byte[] newData = dataStream.ToArray();
+                byte[] tableData = tableStream.ToArray();
+                byte[] fileData = dataStream.ToArray();
 
                 ushort fileType = 2; //FILE_TYPE_LBRY=2
                 outWriter.Write(fileType);
 
                 // Equals the final stream length: header, table and data.
-                int totalLength = 128 + oldData.Length + newData.Length;
+                int totalLength = 128 + tableData.Length + fileData.Length;
                 outWriter.Write(totalLength);
 
                 outWriter.Write(StringToByteArray(ConfigurationName, 32));
@@ -227,8 +227,8 @@ namespace EvvoNia
                 // (2+4+32+17+6+2+16+4).
                 outWriter.Write(StringToByteArray(string.Empty, 45));
 
-                outWriter.Write(oldData);
-                outWriter.Write(newData);
+                outWriter.Write(tableData);
+                outWriter.Write(fileData);
 
                 // The checksum covers the whole file while bytes 83 to 88 are still zero. A reader
                 // must zero the tag and checksum again before recomputing it.
