@@ -98,7 +98,7 @@ namespace EvvoNia
 
                 string ftpHostName = configCfgParser.GetSetting("Configuration", "FtpHostName");
                 string ftpUserName = configCfgParser.GetSetting("Configuration", "FtpUserName");
-                // Credentials are created only when a host name is present, and the password is
+                // Credentials are created only when a host name is present, and the port is
                 // always empty here.
                 if (!string.IsNullOrEmpty(ftpHostName))
                 {
