@@ -309,27 +309,27 @@ namespace EvvoNia {
             }
 
             if (Top != -1) {
-                XmlElement helpTextElement = xml.CreateElement("Top");
-                helpTextElement.InnerText = Top.ToString();
-                fieldElement.AppendChild(helpTextElement);
+                XmlElement layoutElement = xml.CreateElement("Top");
+                layoutElement.InnerText = Top.ToString();
+                fieldElement.AppendChild(layoutElement);
             }
 
             if (Left != -1) {
-                XmlElement helpTextElement = xml.CreateElement("Left");
-                helpTextElement.InnerText = Left.ToString();
-                fieldElement.AppendChild(helpTextElement);
+                XmlElement layoutElement = xml.CreateElement("Left");
+                layoutElement.InnerText = Left.ToString();
+                fieldElement.AppendChild(layoutElement);
             }
 
             if (Height != -1) {
-                XmlElement helpTextElement = xml.CreateElement("Height");
-                helpTextElement.InnerText = Height.ToString();
-                fieldElement.AppendChild(helpTextElement);
+                XmlElement layoutElement = xml.CreateElement("Height");
+                layoutElement.InnerText = Height.ToString();
+                fieldElement.AppendChild(layoutElement);
             }
 
             if (Width != -1) {
-                XmlElement helpTextElement = xml.CreateElement("Width");
-                helpTextElement.InnerText = Width.ToString();
-                fieldElement.AppendChild(helpTextElement);
+                XmlElement layoutElement = xml.CreateElement("Width");
+                layoutElement.InnerText = Width.ToString();
+                fieldElement.AppendChild(layoutElement);
             }
 
 
@@ -423,7 +423,7 @@ namespace EvvoNia {
                 }
                 // Written as a 4-byte int through BinaryWriter, so little-endian. A UINT16 column
                 // and an 8-byte STRING column give 10 bytes per row; 3 rows give 30.
-                writer.Write((int)(bytesPerRow * rowCount));
+                writer.Write(bytesPerRow * rowCount);
             }
             else if (DataType == AceFieldTypes.UINT16LIST) {
                 // For this table type, just write the total number of uint16's elements in this table. 
