@@ -1289,16 +1289,15 @@ namespace ConfigEditor {
                     if (lookupList == null || lookupList.Children == null || lookupList.Children.Count == 0) {
                         MessageBox.Show(string.Format("The property {0} is a dynamic list but there are no entries for the list.  Please correct the configuration.", fieldTemplate.Name), "Dynamic List error");
                     } else {
-                        AceFieldDefinition da = fieldTemplate;
-                        // da refers to the same definition object as fieldTemplate, so this
+                        // fieldTemplate is the template's own definition object, so this
                         // replaces the template's Options each time the control is built.
                         // Dictionary.Add throws if two children of the list node share an instance
                         // number.
-                        da.Options = new Dictionary<string, string>();
+                        fieldTemplate.Options = new Dictionary<string, string>();
                         foreach (AceCfgNode item in lookupList.Children) {
-                            da.Options.Add(item.Instance.ToString(), item.Name);
+                            fieldTemplate.Options.Add(item.Instance.ToString(), item.Name);
                         }
-                        control = new FieldSelection(da, fieldCfg);
+                        control = new FieldSelection(fieldTemplate, fieldCfg);
                     }
                 }
             }
@@ -1715,7 +1714,7 @@ namespace ConfigEditor {
 
                     if (propDlg.newTemplate != null) {
                         StringBuilder msg = new StringBuilder();
-                        msg.AppendLine(string.Format("Changing the template requires"));
+                        msg.AppendLine("Changing the template requires");
                         msg.AppendLine("the configuration to be saved.");
 
                         DialogResult result = MessageBox.Show(msg.ToString(),
@@ -1775,10 +1774,9 @@ namespace ConfigEditor {
             try {
                 AceUff uff = configuration.Compile(this.template);
                 if (uff != null) {
-                    string uffStorageLocation = null;
                     // The device files are compiled into a fixed folder under the user's local
                     // application data before the upload dialog opens.
-                    uffStorageLocation = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Selnerel", "ACE");
+                    string uffStorageLocation = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Selnerel", "ACE");
                     uff.Compile(uffStorageLocation, this.configuration.Properties.UffFileName, this.configuration.Properties.Name, false, false);
 
                     using (UploadUffDialog uploadDlg = new UploadUffDialog(this.configuration.Properties.ScpCredentials,
@@ -2053,7 +2051,7 @@ namespace ConfigEditor {
                     }
                 }
             } catch (Exception) {
-                MessageBox.Show(string.Format("Error while attempting to paste node. Delete anything that was pasted and try recopying and pasting", new object[0]));
+                MessageBox.Show("Error while attempting to paste node. Delete anything that was pasted and try recopying and pasting");
             }
         }
         
@@ -2074,7 +2072,7 @@ namespace ConfigEditor {
                     if (child.Name.Equals(cfgNode.Name)) {
                         break;
                     } else {
-                        targetNode = cfgParent.Children.Find(child); ;
+                        targetNode = cfgParent.Children.Find(child);
                     }
                 }
                 if (targetNode != null) {
@@ -2186,8 +2184,7 @@ namespace ConfigEditor {
             try {
                 AceUff uff = configuration.Compile(this.template);
                 if (uff != null) {
-                    string uffStorageLocation = null;
-                    uffStorageLocation = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Selnerel", "ACE");
+                    string uffStorageLocation = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Selnerel", "ACE");
                     uff.Compile(uffStorageLocation, this.configuration.Properties.UffFileName, this.configuration.Properties.Name, false, false);
                     using (UploadUffDialog uploadDlg = new UploadUffDialog(this.configuration.Properties.ScpCredentials,
                         this.configuration.Properties.FtpCredentials, this.configuration.Properties.TTermCredentials, this.settings,
