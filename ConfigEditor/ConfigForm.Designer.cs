@@ -594,7 +594,7 @@ namespace ConfigEditor {
             this.compileMenuItem.ShortcutKeys = System.Windows.Forms.Keys.Control | System.Windows.Forms.Keys.H;
             this.compileMenuItem.Size = new System.Drawing.Size(238, 22);
             this.compileMenuItem.Text = "&HCP Options...";
-            this.compileMenuItem.Click += new System.EventHandler(this.compileMenuItem_Click_1);
+            this.compileMenuItem.Click += new System.EventHandler(this.hcpOptionsMenuItem_Click);
             // 
             // renameNodeToolStripMenuItem
             // 

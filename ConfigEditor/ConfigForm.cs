@@ -2135,7 +2135,7 @@ namespace ConfigEditor {
             }
         }
         
-        private void compileMenuItem_Click_1(object sender, EventArgs e) {
+        private void hcpOptionsMenuItem_Click(object sender, EventArgs e) {
             bool saveStatusChange = false;
             using (HCPSettingsDialog hcp = new HCPSettingsDialog()) {
                 hcp.configuration = this.configuration;

@@ -55,7 +55,7 @@ namespace ConfigEditor
             this.ConnectButton.TabIndex = 4;
             this.ConnectButton.Text = "Connect";
             this.ConnectButton.UseVisualStyleBackColor = true;
-            this.ConnectButton.Click += new System.EventHandler(this.UploadButton_Click);
+            this.ConnectButton.Click += new System.EventHandler(this.ConnectButton_Click);
             // 
             // label3
             // 

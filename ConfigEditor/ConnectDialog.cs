@@ -140,7 +140,7 @@ namespace ConfigEditor
             this.Close();
         }
 
-        private void UploadButton_Click(object sender, EventArgs e)
+        private void ConnectButton_Click(object sender, EventArgs e)
         {
             files = null;
             if (RadioButtonTeraTerm.Checked)

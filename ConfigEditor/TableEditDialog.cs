@@ -646,7 +646,7 @@ namespace ConfigEditor
             // The change handler is attached only after the grid is filled, so loading the saved
             // values neither tints cells nor sets configAltered. Only later edits, pastes and
             // imports do.
-            this.DataGrid.CellValueChanged += new DataGridViewCellEventHandler(this.DataGrid_CellParsing);
+            this.DataGrid.CellValueChanged += new DataGridViewCellEventHandler(this.DataGrid_CellValueChanged);
             this.RefreshContextMenu();
       if (this.DataGrid.Rows.Count == 0)
       {
@@ -1437,7 +1437,7 @@ namespace ConfigEditor
       }
     }
 
-    private void DataGrid_CellParsing(object sender, DataGridViewCellEventArgs e)
+    private void DataGrid_CellValueChanged(object sender, DataGridViewCellEventArgs e)
     {
 
       // Every changed cell is tinted, but the title gets its " *" only on the first change.

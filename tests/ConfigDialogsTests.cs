@@ -314,7 +314,7 @@ namespace ACE.Tests
                 Find<TextBox>(dialog, "textBoxHcpFolder").Text = hcp;
                 Click(dialog, "buttonOK");
             });
-            Handler("compileMenuItem_Click_1");
+            Handler("hcpOptionsMenuItem_Click");
 
             Assert.False(shownChecked);
             ApplicationSettings stored = new ApplicationSettings();
