@@ -1397,7 +1397,7 @@ namespace ConfigEditor {
                         // After OK the column-change flag is cleared. The "added or removed
                         // columns" note below is therefore only shown when the dialog ends with
                         // something other than OK.
-                        tableDialog.configAltered2 = false;
+                        tableDialog.columnsAltered = false;
                     }
 
                     if (tableDialog.templateAltered) {
@@ -1405,10 +1405,10 @@ namespace ConfigEditor {
                         SaveTemplateIfNeeded();
                     }
 
-                    if (tableDialog.configAltered || tableDialog.configAltered2) {
+                    if (tableDialog.configAltered || tableDialog.columnsAltered) {
                         this.AddChangeLog("Modified " + fieldConfiguration.Name + " (" + selectedObjectName + ")");
                         this.IsFileModified = true;
-                        if (tableDialog.configAltered2) {
+                        if (tableDialog.columnsAltered) {
                             System.Windows.Forms.MessageBox.Show("NOTE: Table was modified in configuration (added or removed columns). To revert changes, close configuration without saving.");
                         }
                     }

@@ -110,10 +110,10 @@ namespace ConfigEditor
             {
               this.fieldConfiguration.TableColumns.Insert(ii, newValue);
             }
-            // configAltered2 marks structural changes, meaning columns added or removed. Unlike
+            // columnsAltered marks structural changes, meaning columns added or removed. Unlike
             // configAltered, it is not cleared when the user discards changes.
             configAltered = true;
-            configAltered2 = true;
+            columnsAltered = true;
             MessageBox.Show("Added column " + column.Name + " from template.");
           }
         }
@@ -296,7 +296,7 @@ namespace ConfigEditor
                   // Removal changes the column count, so b = true restarts the scan.
                   this.fieldConfiguration.TableColumns.RemoveAt(i);
                   this.configAltered = true;
-                  this.configAltered2 = true;
+                  this.columnsAltered = true;
                   b = true;
                   break;
                 }
@@ -1400,9 +1400,9 @@ namespace ConfigEditor
         return;
       }
 
-      // Either flag counts as a change. configAltered2 keeps the prompt for column changes even
+      // Either flag counts as a change. columnsAltered keeps the prompt for column changes even
       // when nothing in the grid changed.
-      if (this.configAltered || this.configAltered2)
+      if (this.configAltered || this.columnsAltered)
       {
         StringBuilder dialogText = new StringBuilder();
         dialogText.AppendLine("Table values have been modified.");
@@ -1414,7 +1414,7 @@ namespace ConfigEditor
 
         if (result == DialogResult.Yes)
         {
-          // Clearing configAltered marks the grid edits as discarded, while configAltered2 keeps
+          // Clearing configAltered marks the grid edits as discarded, while columnsAltered keeps
           // its value.
           this.configAltered = false;
           this.Dispose();
@@ -1465,7 +1465,7 @@ namespace ConfigEditor
     /// discarded.
     /// </summary>
     public bool configAltered = false;
-    public bool configAltered2 = false;
+    public bool columnsAltered = false;
     #endregion
     #region Designer Member Variables
     private System.ComponentModel.IContainer components;
