@@ -120,12 +120,12 @@ namespace ConfigEditor
       }
 
 
-      // Removing a column shifts the indexes of this scan, so a removal sets b, breaks out and
+      // Removing a column shifts the indexes of this scan, so a removal sets rescan, breaks out and
       // restarts from the first column. Renames and skipped columns do not restart it.
-      bool b = true;
-      while (b)
+      bool rescan = true;
+      while (rescan)
       {
-        b = false;
+        rescan = false;
         for (int i = 0; i < this.fieldConfiguration.TableColumns.Count; i++)
         {
           AceCfgObjectField outerValue = this.fieldConfiguration.TableColumns[i];
@@ -293,11 +293,11 @@ namespace ConfigEditor
                     continue;
 
                   }
-                  // Removal changes the column count, so b = true restarts the scan.
+                  // Removal changes the column count, so rescan = true restarts the scan.
                   this.fieldConfiguration.TableColumns.RemoveAt(i);
                   this.configAltered = true;
                   this.columnsAltered = true;
-                  b = true;
+                  rescan = true;
                   break;
                 }
                 // This is reached only when the chooser is cancelled or left empty. The column
@@ -968,13 +968,13 @@ namespace ConfigEditor
               this.Close();
               return false;
             }
-            AceCfgNode ccc = this.configuration.FindDownFile(parts[0]);
+            AceCfgNode listNode = this.configuration.FindDownFile(parts[0]);
             // Options are rebuilt from the configuration on every opening, keyed by instance
             // number with the node name as text. Dictionary.Add throws if two matching children
             // share an instance number.
             column.Options = new Dictionary<string, string>();
 
-            if ((ccc == null) || (ccc.Children == null) || ccc.Children.Count == 0)
+            if ((listNode == null) || (listNode.Children == null) || listNode.Children.Count == 0)
             {
               MessageBox.Show(string.Format("The column {0} is a dynamic list but there are no entries for the list. "
                       + " Please correct the configuration. [@2]", column.Name)
@@ -986,9 +986,9 @@ namespace ConfigEditor
 
             int gotone = 0;
             
-            foreach (AceCfgNode cc in ccc.Children)
+            foreach (AceCfgNode child in listNode.Children)
             {
-              string fn = cc.DownloadFilename;
+              string fn = child.DownloadFilename;
 
               // trim off numeric suffix, ex. .0 (if applicable)
               while (fn.Length > 1 && (fn[fn.Length - 1] >= '0' && fn[fn.Length - 1] <= '9'))
@@ -1004,11 +1004,11 @@ namespace ConfigEditor
               if (parts[1].Equals(fn, StringComparison.CurrentCultureIgnoreCase))
               {
                 gotone++;
-                maxItemWidth = Math.Max(maxItemWidth, TextRenderer.MeasureText(cc.Name, style).Width);
+                maxItemWidth = Math.Max(maxItemWidth, TextRenderer.MeasureText(child.Name, style).Width);
                 // Each combo item shows the node name (Key) and stores the instance number
                 // (Value), to match DisplayMember and ValueMember below.
-                dgvComboBoxColumn.Items.Add(new KeyValuePair<string, string>(cc.Name, cc.Instance.ToString() ));
-                column.Options.Add(cc.Instance.ToString(), cc.Name);
+                dgvComboBoxColumn.Items.Add(new KeyValuePair<string, string>(child.Name, child.Instance.ToString() ));
+                column.Options.Add(child.Instance.ToString(), child.Name);
               }
             }
 
@@ -1024,10 +1024,10 @@ namespace ConfigEditor
           }
           else
           {
-            AceCfgNode ccc = this.configuration.FindDownFile(column.OptionsNodeRef);
+            AceCfgNode listNode = this.configuration.FindDownFile(column.OptionsNodeRef);
             column.Options = new Dictionary<string, string>();
 
-            if ((ccc == null) || (ccc.Children == null) || ccc.Children.Count == 0)
+            if ((listNode == null) || (listNode.Children == null) || listNode.Children.Count == 0)
             {
               MessageBox.Show(string.Format("The column {0} is a dynamic list but there are no entries for the list. "
                       + " Please correct the configuration. [@4]", column.Name)
@@ -1037,11 +1037,11 @@ namespace ConfigEditor
               return false;
             }
 
-            foreach (AceCfgNode cc in ccc.Children)
+            foreach (AceCfgNode child in listNode.Children)
             {
-              maxItemWidth = Math.Max(maxItemWidth, TextRenderer.MeasureText(cc.Name, style).Width);
-              dgvComboBoxColumn.Items.Add(new KeyValuePair<string, string>(cc.Name, cc.Instance.ToString()));
-              column.Options.Add(cc.Instance.ToString(), cc.Name);
+              maxItemWidth = Math.Max(maxItemWidth, TextRenderer.MeasureText(child.Name, style).Width);
+              dgvComboBoxColumn.Items.Add(new KeyValuePair<string, string>(child.Name, child.Instance.ToString()));
+              column.Options.Add(child.Instance.ToString(), child.Name);
             }
           }
 
