@@ -1114,15 +1114,13 @@ namespace ConfigEditor
                 int numRows = DataGrid.Rows.Count;
                 int numColumns = DataGrid.Columns.Count;
 
-                string cellValue;
                 // Uses the same rows-by-columns layout that PasteTableData reads back.
                 string[,] rowData = new string[numRows, numColumns];
                 for (int col = 0; col < numColumns; col++)
                 {
                     for (int row = 0; row < numRows; row++)
                     {
-                        cellValue = Convert.ToString(DataGrid.Rows[row].Cells[col].Value);
-                        rowData[row, col] = cellValue;
+                        rowData[row, col] = Convert.ToString(DataGrid.Rows[row].Cells[col].Value);
                     }
                 }
 
@@ -1183,10 +1181,10 @@ namespace ConfigEditor
           foreach (DataGridViewColumn dataGridViewColumn in this.DataGrid.Columns ) {
                     // A name or value containing a comma or quote is wrapped in quotes with its
                     // inner quotes doubled, so a"b,c becomes "a""b,c".
-                    if(dataGridViewColumn.Name.ToString().Contains(",") || dataGridViewColumn.Name.ToString().Contains("\"")) {
-                        cellValues.Add("\"" + dataGridViewColumn.Name.ToString().Replace("\"", "\"\"") + "\"");
+                    if(dataGridViewColumn.Name.Contains(",") || dataGridViewColumn.Name.Contains("\"")) {
+                        cellValues.Add("\"" + dataGridViewColumn.Name.Replace("\"", "\"\"") + "\"");
                     } else {
-            cellValues.Add(dataGridViewColumn.Name.ToString());
+            cellValues.Add(dataGridViewColumn.Name);
           }
           }
           string csvOutputLine = String.Join(",", cellValues);
@@ -1269,7 +1267,7 @@ namespace ConfigEditor
 
               if (rowNumber == 1) {
                 for (int j = 0; j < this.DataGrid.Columns.Count; j++) {
-                  string expectedHeader = this.DataGrid.Columns [j].Name.ToString ();
+                  string expectedHeader = this.DataGrid.Columns [j].Name;
 
                   if (fields.Length != this.DataGrid.Columns.Count) {
                     MessageBox.Show ("Number of columns of import file do not match columns of table.", "Import error");
