@@ -2021,10 +2021,10 @@ namespace ConfigEditor {
                         newNode.IsUffExternal = copyNode.IsUffExternal;
 
                         int iconIndex = GetIconIndex(iconName, newNode.Enabled);
-                        TreeNode newTreeNode2 = new TreeNode(newName);
-                        newTreeNode2.ImageIndex = iconIndex;
-                        newTreeNode2.SelectedImageIndex = iconIndex;
-                        node.Nodes.Add(newTreeNode2);
+                        TreeNode newTreeNode = new TreeNode(newName);
+                        newTreeNode.ImageIndex = iconIndex;
+                        newTreeNode.SelectedImageIndex = iconIndex;
+                        node.Nodes.Add(newTreeNode);
                         newNode.Description = copyNode.Description;
                         newNode.DownloadFilename = copyNode.DownloadFilename;
                         // The field list created for the new node is replaced by copies of the
@@ -2045,7 +2045,7 @@ namespace ConfigEditor {
                                 // Children keep their own instance numbers. Their original names
                                 // still exist, so they are renamed by the same rules, normally
                                 // receiving the shared suffix.
-                                addCopiedChildNode(newTreeNode2, newNode, child, current, child.Instance);
+                                addCopiedChildNode(newTreeNode, newNode, child, current, child.Instance);
                             }
                         }
                     }

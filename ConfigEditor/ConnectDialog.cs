@@ -90,10 +90,10 @@ namespace ConfigEditor
             try
             {
                 string[] portList = System.IO.Ports.SerialPort.GetPortNames();
-                List<KeyValuePair<string, string>> ls2 = new List<KeyValuePair<string, string>>();
+                List<KeyValuePair<string, string>> portItems = new List<KeyValuePair<string, string>>();
                 foreach (string portName in portList)
                 {
-                    ls2.Add(new KeyValuePair<string, String>(portName, portName));
+                    portItems.Add(new KeyValuePair<string, String>(portName, portName));
                     if ((this.settings != null) && portName.Equals(this.settings.TerraTermPort))
                     {
                         foundDevice = true;
@@ -103,7 +103,7 @@ namespace ConfigEditor
                 // Clearing the data source first drops the old binding before the new list is
                 // attached.
                 comboBoxPort.DataSource = null;
-                comboBoxPort.DataSource = ls2;
+                comboBoxPort.DataSource = portItems;
                 // Key and Value are both the port name, so SelectedValue is the plain name string
                 // that is cast when saving.
                 comboBoxPort.DisplayMember = "Key";
