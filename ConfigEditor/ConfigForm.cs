@@ -2219,27 +2219,27 @@ namespace ConfigEditor {
             System.Windows.Forms.MessageBox.Show(GetObjectHelpText(nodeType), "Help", MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Information);
         }
 
-        public string GetObjectHelpText(AceNodeType fieldTemplate) {
+        public string GetObjectHelpText(AceNodeType nodeType) {
 
             StringBuilder help = new StringBuilder();
-            help.AppendFormat("({0})", fieldTemplate.TypeName);
+            help.AppendFormat("({0})", nodeType.TypeName);
             help.AppendLine();
             help.AppendLine();
 
-            if (fieldTemplate.HelpText != null && fieldTemplate.HelpText.Length > 0) {
-                help.AppendLine(fieldTemplate.HelpText);
+            if (nodeType.HelpText != null && nodeType.HelpText.Length > 0) {
+                help.AppendLine(nodeType.HelpText);
                 help.AppendLine();
                 help.AppendLine();
             }
 
-            help.AppendFormat("Minimum Instance: {0}", fieldTemplate.MinimumInstance);
+            help.AppendFormat("Minimum Instance: {0}", nodeType.MinimumInstance);
             help.AppendLine();
 
             // A minimum and maximum of both 0 is shown as unlimited.
-            if (fieldTemplate.MinimumInstance == 0 && fieldTemplate.MaximumInstance == 0) {
+            if (nodeType.MinimumInstance == 0 && nodeType.MaximumInstance == 0) {
                 help.AppendFormat("Maximum Instance: Unlimited");
             } else {
-                help.AppendFormat("Maximum Instance: {0}", fieldTemplate.MaximumInstance);
+                help.AppendFormat("Maximum Instance: {0}", nodeType.MaximumInstance);
             }
 
             return help.ToString();

@@ -613,7 +613,7 @@ namespace ConfigEditor
         private string createGZipFile(string filename, bool isTmp)
         {
             string gzfile;
-            string parentDirectory = filename;
+            string uploadPath = filename;
             string sourceFolderPath = Path.GetDirectoryName(filename);
             string sourceFileName = Path.GetFileName(filename);
             sourceFolderPath = Path.Combine(aceDataFolder, "Upload");
@@ -622,14 +622,14 @@ namespace ConfigEditor
                 System.IO.Directory.CreateDirectory(sourceFolderPath);
             }
             sourceFileName = sourceFileName.Replace(' ', '_');
-            parentDirectory = Path.Combine(sourceFolderPath, sourceFileName);
+            uploadPath = Path.Combine(sourceFolderPath, sourceFileName);
             if (isTmp)
             {
-                gzfile = parentDirectory + ".tmp.gz";
+                gzfile = uploadPath + ".tmp.gz";
             }
             else
             {
-                gzfile = parentDirectory + ".gz";
+                gzfile = uploadPath + ".gz";
             }
             byte[] filedata = File.ReadAllBytes(filename);
 
