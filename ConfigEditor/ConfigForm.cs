@@ -1289,16 +1289,15 @@ namespace ConfigEditor {
                     if (lookupList == null || lookupList.Children == null || lookupList.Children.Count == 0) {
                         MessageBox.Show(string.Format("The property {0} is a dynamic list but there are no entries for the list.  Please correct the configuration.", fieldTemplate.Name), "Dynamic List error");
                     } else {
-                        AceFieldDefinition da = fieldTemplate;
-                        // da refers to the same definition object as fieldTemplate, so this
+                        // fieldTemplate is the template's own definition object, so this
                         // replaces the template's Options each time the control is built.
                         // Dictionary.Add throws if two children of the list node share an instance
                         // number.
-                        da.Options = new Dictionary<string, string>();
+                        fieldTemplate.Options = new Dictionary<string, string>();
                         foreach (AceCfgNode item in lookupList.Children) {
-                            da.Options.Add(item.Instance.ToString(), item.Name);
+                            fieldTemplate.Options.Add(item.Instance.ToString(), item.Name);
                         }
-                        control = new FieldSelection(da, fieldCfg);
+                        control = new FieldSelection(fieldTemplate, fieldCfg);
                     }
                 }
             }
@@ -1398,7 +1397,7 @@ namespace ConfigEditor {
                         // After OK the column-change flag is cleared. The "added or removed
                         // columns" note below is therefore only shown when the dialog ends with
                         // something other than OK.
-                        tableDialog.configAltered2 = false;
+                        tableDialog.columnsAltered = false;
                     }
 
                     if (tableDialog.templateAltered) {
@@ -1406,10 +1405,10 @@ namespace ConfigEditor {
                         SaveTemplateIfNeeded();
                     }
 
-                    if (tableDialog.configAltered || tableDialog.configAltered2) {
+                    if (tableDialog.configAltered || tableDialog.columnsAltered) {
                         this.AddChangeLog("Modified " + fieldConfiguration.Name + " (" + selectedObjectName + ")");
                         this.IsFileModified = true;
-                        if (tableDialog.configAltered2) {
+                        if (tableDialog.columnsAltered) {
                             System.Windows.Forms.MessageBox.Show("NOTE: Table was modified in configuration (added or removed columns). To revert changes, close configuration without saving.");
                         }
                     }
@@ -1715,7 +1714,7 @@ namespace ConfigEditor {
 
                     if (propDlg.newTemplate != null) {
                         StringBuilder msg = new StringBuilder();
-                        msg.AppendLine(string.Format("Changing the template requires"));
+                        msg.AppendLine("Changing the template requires");
                         msg.AppendLine("the configuration to be saved.");
 
                         DialogResult result = MessageBox.Show(msg.ToString(),
@@ -1775,10 +1774,9 @@ namespace ConfigEditor {
             try {
                 AceUff uff = configuration.Compile(this.template);
                 if (uff != null) {
-                    string uffStorageLocation = null;
                     // The device files are compiled into a fixed folder under the user's local
                     // application data before the upload dialog opens.
-                    uffStorageLocation = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Selnerel", "ACE");
+                    string uffStorageLocation = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Selnerel", "ACE");
                     uff.Compile(uffStorageLocation, this.configuration.Properties.UffFileName, this.configuration.Properties.Name, false, false);
 
                     using (UploadUffDialog uploadDlg = new UploadUffDialog(this.configuration.Properties.ScpCredentials,
@@ -2023,10 +2021,10 @@ namespace ConfigEditor {
                         newNode.IsUffExternal = copyNode.IsUffExternal;
 
                         int iconIndex = GetIconIndex(iconName, newNode.Enabled);
-                        TreeNode newTreeNode2 = new TreeNode(newName);
-                        newTreeNode2.ImageIndex = iconIndex;
-                        newTreeNode2.SelectedImageIndex = iconIndex;
-                        node.Nodes.Add(newTreeNode2);
+                        TreeNode newTreeNode = new TreeNode(newName);
+                        newTreeNode.ImageIndex = iconIndex;
+                        newTreeNode.SelectedImageIndex = iconIndex;
+                        node.Nodes.Add(newTreeNode);
                         newNode.Description = copyNode.Description;
                         newNode.DownloadFilename = copyNode.DownloadFilename;
                         // The field list created for the new node is replaced by copies of the
@@ -2047,13 +2045,13 @@ namespace ConfigEditor {
                                 // Children keep their own instance numbers. Their original names
                                 // still exist, so they are renamed by the same rules, normally
                                 // receiving the shared suffix.
-                                addCopiedChildNode(newTreeNode2, newNode, child, current, child.Instance);
+                                addCopiedChildNode(newTreeNode, newNode, child, current, child.Instance);
                             }
                         }
                     }
                 }
             } catch (Exception) {
-                MessageBox.Show(string.Format("Error while attempting to paste node. Delete anything that was pasted and try recopying and pasting", new object[0]));
+                MessageBox.Show("Error while attempting to paste node. Delete anything that was pasted and try recopying and pasting");
             }
         }
         
@@ -2074,7 +2072,7 @@ namespace ConfigEditor {
                     if (child.Name.Equals(cfgNode.Name)) {
                         break;
                     } else {
-                        targetNode = cfgParent.Children.Find(child); ;
+                        targetNode = cfgParent.Children.Find(child);
                     }
                 }
                 if (targetNode != null) {
@@ -2137,7 +2135,7 @@ namespace ConfigEditor {
             }
         }
         
-        private void compileMenuItem_Click_1(object sender, EventArgs e) {
+        private void hcpOptionsMenuItem_Click(object sender, EventArgs e) {
             bool saveStatusChange = false;
             using (HCPSettingsDialog hcp = new HCPSettingsDialog()) {
                 hcp.configuration = this.configuration;
@@ -2186,8 +2184,7 @@ namespace ConfigEditor {
             try {
                 AceUff uff = configuration.Compile(this.template);
                 if (uff != null) {
-                    string uffStorageLocation = null;
-                    uffStorageLocation = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Selnerel", "ACE");
+                    string uffStorageLocation = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Selnerel", "ACE");
                     uff.Compile(uffStorageLocation, this.configuration.Properties.UffFileName, this.configuration.Properties.Name, false, false);
                     using (UploadUffDialog uploadDlg = new UploadUffDialog(this.configuration.Properties.ScpCredentials,
                         this.configuration.Properties.FtpCredentials, this.configuration.Properties.TTermCredentials, this.settings,
@@ -2222,27 +2219,27 @@ namespace ConfigEditor {
             System.Windows.Forms.MessageBox.Show(GetObjectHelpText(nodeType), "Help", MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Information);
         }
 
-        public string GetObjectHelpText(AceNodeType fieldTemplate) {
+        public string GetObjectHelpText(AceNodeType nodeType) {
 
             StringBuilder help = new StringBuilder();
-            help.AppendFormat("({0})", fieldTemplate.TypeName);
+            help.AppendFormat("({0})", nodeType.TypeName);
             help.AppendLine();
             help.AppendLine();
 
-            if (fieldTemplate.HelpText != null && fieldTemplate.HelpText.Length > 0) {
-                help.AppendLine(fieldTemplate.HelpText);
+            if (nodeType.HelpText != null && nodeType.HelpText.Length > 0) {
+                help.AppendLine(nodeType.HelpText);
                 help.AppendLine();
                 help.AppendLine();
             }
 
-            help.AppendFormat("Minimum Instance: {0}", fieldTemplate.MinimumInstance);
+            help.AppendFormat("Minimum Instance: {0}", nodeType.MinimumInstance);
             help.AppendLine();
 
             // A minimum and maximum of both 0 is shown as unlimited.
-            if (fieldTemplate.MinimumInstance == 0 && fieldTemplate.MaximumInstance == 0) {
+            if (nodeType.MinimumInstance == 0 && nodeType.MaximumInstance == 0) {
                 help.AppendFormat("Maximum Instance: Unlimited");
             } else {
-                help.AppendFormat("Maximum Instance: {0}", fieldTemplate.MaximumInstance);
+                help.AppendFormat("Maximum Instance: {0}", nodeType.MaximumInstance);
             }
 
             return help.ToString();

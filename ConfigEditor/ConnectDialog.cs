@@ -90,10 +90,10 @@ namespace ConfigEditor
             try
             {
                 string[] portList = System.IO.Ports.SerialPort.GetPortNames();
-                List<KeyValuePair<string, string>> ls2 = new List<KeyValuePair<string, string>>();
+                List<KeyValuePair<string, string>> portItems = new List<KeyValuePair<string, string>>();
                 foreach (string portName in portList)
                 {
-                    ls2.Add(new KeyValuePair<string, String>(portName, portName));
+                    portItems.Add(new KeyValuePair<string, String>(portName, portName));
                     if ((this.settings != null) && portName.Equals(this.settings.TerraTermPort))
                     {
                         foundDevice = true;
@@ -103,7 +103,7 @@ namespace ConfigEditor
                 // Clearing the data source first drops the old binding before the new list is
                 // attached.
                 comboBoxPort.DataSource = null;
-                comboBoxPort.DataSource = ls2;
+                comboBoxPort.DataSource = portItems;
                 // Key and Value are both the port name, so SelectedValue is the plain name string
                 // that is cast when saving.
                 comboBoxPort.DisplayMember = "Key";
@@ -140,7 +140,7 @@ namespace ConfigEditor
             this.Close();
         }
 
-        private void UploadButton_Click(object sender, EventArgs e)
+        private void ConnectButton_Click(object sender, EventArgs e)
         {
             files = null;
             if (RadioButtonTeraTerm.Checked)
@@ -613,7 +613,7 @@ namespace ConfigEditor
         private string createGZipFile(string filename, bool isTmp)
         {
             string gzfile;
-            string parentDirectory = filename;
+            string uploadPath = filename;
             string sourceFolderPath = Path.GetDirectoryName(filename);
             string sourceFileName = Path.GetFileName(filename);
             sourceFolderPath = Path.Combine(aceDataFolder, "Upload");
@@ -622,14 +622,14 @@ namespace ConfigEditor
                 System.IO.Directory.CreateDirectory(sourceFolderPath);
             }
             sourceFileName = sourceFileName.Replace(' ', '_');
-            parentDirectory = Path.Combine(sourceFolderPath, sourceFileName);
+            uploadPath = Path.Combine(sourceFolderPath, sourceFileName);
             if (isTmp)
             {
-                gzfile = parentDirectory + ".tmp.gz";
+                gzfile = uploadPath + ".tmp.gz";
             }
             else
             {
-                gzfile = parentDirectory + ".gz";
+                gzfile = uploadPath + ".gz";
             }
             byte[] filedata = File.ReadAllBytes(filename);
 

@@ -110,22 +110,22 @@ namespace ConfigEditor
             {
               this.fieldConfiguration.TableColumns.Insert(ii, newValue);
             }
-            // configAltered2 marks structural changes, meaning columns added or removed. Unlike
+            // columnsAltered marks structural changes, meaning columns added or removed. Unlike
             // configAltered, it is not cleared when the user discards changes.
             configAltered = true;
-            configAltered2 = true;
+            columnsAltered = true;
             MessageBox.Show("Added column " + column.Name + " from template.");
           }
         }
       }
 
 
-      // Removing a column shifts the indexes of this scan, so a removal sets b, breaks out and
+      // Removing a column shifts the indexes of this scan, so a removal sets rescan, breaks out and
       // restarts from the first column. Renames and skipped columns do not restart it.
-      bool b = true;
-      while (b)
+      bool rescan = true;
+      while (rescan)
       {
-        b = false;
+        rescan = false;
         for (int i = 0; i < this.fieldConfiguration.TableColumns.Count; i++)
         {
           AceCfgObjectField outerValue = this.fieldConfiguration.TableColumns[i];
@@ -293,11 +293,11 @@ namespace ConfigEditor
                     continue;
 
                   }
-                  // Removal changes the column count, so b = true restarts the scan.
+                  // Removal changes the column count, so rescan = true restarts the scan.
                   this.fieldConfiguration.TableColumns.RemoveAt(i);
                   this.configAltered = true;
-                  this.configAltered2 = true;
-                  b = true;
+                  this.columnsAltered = true;
+                  rescan = true;
                   break;
                 }
                 // This is reached only when the chooser is cancelled or left empty. The column
@@ -646,7 +646,7 @@ namespace ConfigEditor
             // The change handler is attached only after the grid is filled, so loading the saved
             // values neither tints cells nor sets configAltered. Only later edits, pastes and
             // imports do.
-            this.DataGrid.CellValueChanged += new DataGridViewCellEventHandler(this.DataGrid_CellParsing);
+            this.DataGrid.CellValueChanged += new DataGridViewCellEventHandler(this.DataGrid_CellValueChanged);
             this.RefreshContextMenu();
       if (this.DataGrid.Rows.Count == 0)
       {
@@ -968,13 +968,13 @@ namespace ConfigEditor
               this.Close();
               return false;
             }
-            AceCfgNode ccc = this.configuration.FindDownFile(parts[0]);
+            AceCfgNode listNode = this.configuration.FindDownFile(parts[0]);
             // Options are rebuilt from the configuration on every opening, keyed by instance
             // number with the node name as text. Dictionary.Add throws if two matching children
             // share an instance number.
             column.Options = new Dictionary<string, string>();
 
-            if ((ccc == null) || (ccc.Children == null) || ccc.Children.Count == 0)
+            if ((listNode == null) || (listNode.Children == null) || listNode.Children.Count == 0)
             {
               MessageBox.Show(string.Format("The column {0} is a dynamic list but there are no entries for the list. "
                       + " Please correct the configuration. [@2]", column.Name)
@@ -986,9 +986,9 @@ namespace ConfigEditor
 
             int gotone = 0;
             
-            foreach (AceCfgNode cc in ccc.Children)
+            foreach (AceCfgNode child in listNode.Children)
             {
-              string fn = cc.DownloadFilename;
+              string fn = child.DownloadFilename;
 
               // trim off numeric suffix, ex. .0 (if applicable)
               while (fn.Length > 1 && (fn[fn.Length - 1] >= '0' && fn[fn.Length - 1] <= '9'))
@@ -1004,11 +1004,11 @@ namespace ConfigEditor
               if (parts[1].Equals(fn, StringComparison.CurrentCultureIgnoreCase))
               {
                 gotone++;
-                maxItemWidth = Math.Max(maxItemWidth, TextRenderer.MeasureText(cc.Name, style).Width);
+                maxItemWidth = Math.Max(maxItemWidth, TextRenderer.MeasureText(child.Name, style).Width);
                 // Each combo item shows the node name (Key) and stores the instance number
                 // (Value), to match DisplayMember and ValueMember below.
-                dgvComboBoxColumn.Items.Add(new KeyValuePair<string, string>(cc.Name, cc.Instance.ToString() ));
-                column.Options.Add(cc.Instance.ToString(), cc.Name);
+                dgvComboBoxColumn.Items.Add(new KeyValuePair<string, string>(child.Name, child.Instance.ToString() ));
+                column.Options.Add(child.Instance.ToString(), child.Name);
               }
             }
 
@@ -1024,10 +1024,10 @@ namespace ConfigEditor
           }
           else
           {
-            AceCfgNode ccc = this.configuration.FindDownFile(column.OptionsNodeRef);
+            AceCfgNode listNode = this.configuration.FindDownFile(column.OptionsNodeRef);
             column.Options = new Dictionary<string, string>();
 
-            if ((ccc == null) || (ccc.Children == null) || ccc.Children.Count == 0)
+            if ((listNode == null) || (listNode.Children == null) || listNode.Children.Count == 0)
             {
               MessageBox.Show(string.Format("The column {0} is a dynamic list but there are no entries for the list. "
                       + " Please correct the configuration. [@4]", column.Name)
@@ -1037,11 +1037,11 @@ namespace ConfigEditor
               return false;
             }
 
-            foreach (AceCfgNode cc in ccc.Children)
+            foreach (AceCfgNode child in listNode.Children)
             {
-              maxItemWidth = Math.Max(maxItemWidth, TextRenderer.MeasureText(cc.Name, style).Width);
-              dgvComboBoxColumn.Items.Add(new KeyValuePair<string, string>(cc.Name, cc.Instance.ToString()));
-              column.Options.Add(cc.Instance.ToString(), cc.Name);
+              maxItemWidth = Math.Max(maxItemWidth, TextRenderer.MeasureText(child.Name, style).Width);
+              dgvComboBoxColumn.Items.Add(new KeyValuePair<string, string>(child.Name, child.Instance.ToString()));
+              column.Options.Add(child.Instance.ToString(), child.Name);
             }
           }
 
@@ -1114,15 +1114,13 @@ namespace ConfigEditor
                 int numRows = DataGrid.Rows.Count;
                 int numColumns = DataGrid.Columns.Count;
 
-                string cellValue;
                 // Uses the same rows-by-columns layout that PasteTableData reads back.
                 string[,] rowData = new string[numRows, numColumns];
                 for (int col = 0; col < numColumns; col++)
                 {
                     for (int row = 0; row < numRows; row++)
                     {
-                        cellValue = Convert.ToString(DataGrid.Rows[row].Cells[col].Value);
-                        rowData[row, col] = cellValue;
+                        rowData[row, col] = Convert.ToString(DataGrid.Rows[row].Cells[col].Value);
                     }
                 }
 
@@ -1183,10 +1181,10 @@ namespace ConfigEditor
           foreach (DataGridViewColumn dataGridViewColumn in this.DataGrid.Columns ) {
                     // A name or value containing a comma or quote is wrapped in quotes with its
                     // inner quotes doubled, so a"b,c becomes "a""b,c".
-                    if(dataGridViewColumn.Name.ToString().Contains(",") || dataGridViewColumn.Name.ToString().Contains("\"")) {
-                        cellValues.Add("\"" + dataGridViewColumn.Name.ToString().Replace("\"", "\"\"") + "\"");
+                    if(dataGridViewColumn.Name.Contains(",") || dataGridViewColumn.Name.Contains("\"")) {
+                        cellValues.Add("\"" + dataGridViewColumn.Name.Replace("\"", "\"\"") + "\"");
                     } else {
-            cellValues.Add(dataGridViewColumn.Name.ToString());
+            cellValues.Add(dataGridViewColumn.Name);
           }
           }
           string csvOutputLine = String.Join(",", cellValues);
@@ -1269,7 +1267,7 @@ namespace ConfigEditor
 
               if (rowNumber == 1) {
                 for (int j = 0; j < this.DataGrid.Columns.Count; j++) {
-                  string expectedHeader = this.DataGrid.Columns [j].Name.ToString ();
+                  string expectedHeader = this.DataGrid.Columns [j].Name;
 
                   if (fields.Length != this.DataGrid.Columns.Count) {
                     MessageBox.Show ("Number of columns of import file do not match columns of table.", "Import error");
@@ -1400,9 +1398,9 @@ namespace ConfigEditor
         return;
       }
 
-      // Either flag counts as a change. configAltered2 keeps the prompt for column changes even
+      // Either flag counts as a change. columnsAltered keeps the prompt for column changes even
       // when nothing in the grid changed.
-      if (this.configAltered || this.configAltered2)
+      if (this.configAltered || this.columnsAltered)
       {
         StringBuilder dialogText = new StringBuilder();
         dialogText.AppendLine("Table values have been modified.");
@@ -1414,7 +1412,7 @@ namespace ConfigEditor
 
         if (result == DialogResult.Yes)
         {
-          // Clearing configAltered marks the grid edits as discarded, while configAltered2 keeps
+          // Clearing configAltered marks the grid edits as discarded, while columnsAltered keeps
           // its value.
           this.configAltered = false;
           this.Dispose();
@@ -1437,7 +1435,7 @@ namespace ConfigEditor
       }
     }
 
-    private void DataGrid_CellParsing(object sender, DataGridViewCellEventArgs e)
+    private void DataGrid_CellValueChanged(object sender, DataGridViewCellEventArgs e)
     {
 
       // Every changed cell is tinted, but the title gets its " *" only on the first change.
@@ -1465,7 +1463,7 @@ namespace ConfigEditor
     /// discarded.
     /// </summary>
     public bool configAltered = false;
-    public bool configAltered2 = false;
+    public bool columnsAltered = false;
     #endregion
     #region Designer Member Variables
     private System.ComponentModel.IContainer components;
